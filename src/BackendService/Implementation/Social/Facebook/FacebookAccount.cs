@@ -1,0 +1,53 @@
+using BackendService.Implementation.Social.Facebook;
+using UnityEngine;
+
+namespace BackendService.Implementation.Social.Facebook {
+	[SimpleJsonLibrary.DataContract]
+	public class FacebookAccount : SocialAccount, ISocialAccount, IFacebookAccount {
+
+		/// <summary>
+		/// Goes through Server's serializer strategy, so dates arrive shifted to local time.
+		/// </summary>
+		public static FacebookAccount FromJsonObject(SimpleJsonLibrary.JsonObject json) {
+			return Server.ServerSingleton.DeserializeJsonObject<FacebookAccount>(json);
+		}
+
+		/// <summary>
+		/// Counts as signed in only when FacebookName is non-null.
+		/// </summary>
+		public override bool IsSignedInToSocial { get { return FacebookName != null; } }
+		public override string SocialUsername { get { return FacebookName; } }
+
+		public override SocialAccount NewFromJsonObject(SimpleJsonLibrary.JsonObject json) {
+			return FacebookAccount.FromJsonObject(json);
+		}
+
+		public IAsyncOperation LikeFacebookPage() {
+			return new FacebookLikeVerifier(this);
+		}
+
+		public IAsyncOperation InviteFriends() {
+			return new FriendsInviter();
+		}
+
+		public IAsyncOperation GetFriends() {
+			return new FriendsFetcher();
+		}
+	}
+
+	public class FacebookAccountFetcher : SocialAccountFetcher {
+		protected override SocialAccount AccountFromJson(SimpleJsonLibrary.JsonObject json) {
+			return FacebookAccount.FromJsonObject(json);
+		}
+
+		/// <summary>
+		/// The pid is appended as a PID query parameter; for example, pid 42 yields
+		/// StartSignIn.php?PID=42.
+		/// </summary>
+		protected override string GenerateSignInUrl(string pid) {
+			var baseURL = string.Format("https://backend.example/{0}/StartSignIn.php", "Facebook");
+			return string.Format("{0}?PID={1}", baseURL, pid);
+		}
+
+	}
+}

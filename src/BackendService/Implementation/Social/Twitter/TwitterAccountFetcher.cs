@@ -1,0 +1,26 @@
+using SimpleJsonLibrary;
+
+
+namespace BackendService.Implementation.Social.Twitter
+{
+	/// <summary>
+	/// Runs the shared sign-in flow with Twitter as the platform.
+	/// </summary>
+	public class TwitterAccountFetcher : SocialAccountFetcher
+	{
+		#region InteractableOperation
+		protected override SocialAccount AccountFromJson(JsonObject json)
+		{
+			return TwitterAccount.FromJsonObject(json);
+		}
+
+		protected override string GenerateSignInUrl(string pid)
+		{
+			// The platform name fills the {0} path segment, and the PID goes in the query string.
+			string signInUrl = string.Format(SocialHelper.SignInUrl, "Twitter");
+			return string.Format("{0}?PID={1}", signInUrl, pid);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PathTweener : MonoBehaviour
+{
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
