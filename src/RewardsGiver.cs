@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using BackendService;
-using BackendService.Implementation.Server;
+using static BackendService.Implementation.Server;
 using BackendService.Notification;
 using BackendService.Rewards;
 using UnityEngine;

@@ -20,7 +20,7 @@ public static class ServerHelper
     public const int Version = 3;
 
     public const bool EnableDebugging = true;
-    public const LogLevel WebSocketLogLevel = LogLevel.Warning;
+    public const LogLevel WebSocketLogLevel = LogLevel.Warn;
 
     public const string SuccessHeader = "Success\n";
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using BackendService;
-using BackendService.Implementation.Server;
+using static BackendService.Implementation.Server;
 using UnityEngine;
 
 /// <summary>

@@ -22,7 +22,7 @@ namespace SocialEvents
 
 		public override string GetMessage()
 		{
-			return string.Format("{0} has just started playing Desert Storm, join the fight with him/her!", BackendService.ServerHelper.Server.CurrentUserInfo.Username);
+			return string.Format("{0} has just started playing Desert Storm, join the fight with him/her!", ServerHelper.Server.CurrentUserInfo.Username);
 		}
 	}
 	
@@ -39,7 +39,7 @@ namespace SocialEvents
 		public override string GetMessage()
 		{
 			// The format holds only {0}, so the level argument does not appear in the text.
-			return string.Format("{0} has just reached a higher Level, challenge him/her for more points!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().level);
+			return string.Format("{0} has just reached a higher Level, challenge him/her for more points!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().level);
 		}
 	}
 	
@@ -62,7 +62,7 @@ namespace SocialEvents
 		public override string GetMessage()
 		{
 			// Only {0} is formatted; the weapon name is not shown.
-			return string.Format("{0} has just bought a new weapon, be careful when challenge him/her!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, newWeapon.StoreItem.displayNameGUI);
+			return string.Format("{0} has just bought a new weapon, be careful when challenge him/her!", ServerHelper.Server.CurrentUserInfo.Username, newWeapon.StoreItem.displayNameGUI);
 		}
 	}
 	
@@ -85,7 +85,7 @@ namespace SocialEvents
 		public override string GetMessage()
 		{
 			// Only {0} is formatted; the item name is not shown.
-			return string.Format("{0} has just bought a new customization, go to store and get yours now!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, newCustomization.StoreItem.displayNameGUI);
+			return string.Format("{0} has just bought a new customization, go to store and get yours now!", ServerHelper.Server.CurrentUserInfo.Username, newCustomization.StoreItem.displayNameGUI);
 		}
 	}
 	
@@ -103,7 +103,7 @@ namespace SocialEvents
 		{
 			// Requires a non-null hot item even though its name is not shown, because the argument
 			// is evaluated anyway.
-			return string.Format("{0} has earned a hot Item, Challenge him/her and get one for you!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().inventory.hotItem.StoreItem.displayNameGUI);
+			return string.Format("{0} has earned a hot Item, Challenge him/her and get one for you!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().inventory.hotItem.StoreItem.displayNameGUI);
 		}
 	}
 	
@@ -120,7 +120,7 @@ namespace SocialEvents
 		public override string GetMessage()
 		{
 			// {1} is the total wins at the time of sharing.
-			return string.Format("Wow {0} finished his first {1} Battles, Who can defeat him?  Anyone!!!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().wins);
+			return string.Format("Wow {0} finished his first {1} Battles, Who can defeat him?  Anyone!!!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().wins);
 		}
 	}
 	
@@ -136,7 +136,7 @@ namespace SocialEvents
 		
 		public override string GetMessage()
 		{
-			return string.Format("Amazing .. {0} has just achieved {1} Headshots, watch your head people..!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().headshots);
+			return string.Format("Amazing .. {0} has just achieved {1} Headshots, watch your head people..!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().headshots);
 		}
 	}
 	
@@ -152,7 +152,7 @@ namespace SocialEvents
 		
 		public override string GetMessage()
 		{
-			return string.Format("Awesome.. {0} wins {1} battle in a row watch out he/she is on fire!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().winningStreak);
+			return string.Format("Awesome.. {0} wins {1} battle in a row watch out he/she is on fire!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().winningStreak);
 		}
 	}
 	
@@ -168,7 +168,7 @@ namespace SocialEvents
 		
 		public override string GetMessage()
 		{
-			return string.Format("{0} has just collected a small fortune of {1} yellow coins!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().totalYellowCoins);
+			return string.Format("{0} has just collected a small fortune of {1} yellow coins!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().totalYellowCoins);
 		}
 	}
 	
@@ -184,7 +184,7 @@ namespace SocialEvents
 		
 		public override string GetMessage()
 		{
-			return string.Format("{0} has just collected his first {1} red coins, join and get more!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().totalRedCoins);
+			return string.Format("{0} has just collected his first {1} red coins, join and get more!", ServerHelper.Server.CurrentUserInfo.Username, InfoHolder.GetPlayerInfo().totalRedCoins);
 		}
 	}
 	
@@ -207,7 +207,7 @@ namespace SocialEvents
 		public override string GetMessage()
 		{
 			// The enemy name is passed but not shown.
-			return string.Format("Wow {0} finished the Challenge without a single drop of blood!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, enemyName);
+			return string.Format("Wow {0} finished the Challenge without a single drop of blood!", ServerHelper.Server.CurrentUserInfo.Username, enemyName);
 		}
 	}
 	
@@ -230,7 +230,7 @@ namespace SocialEvents
 		public override string GetMessage()
 		{
 			// The enemy name is passed but not shown.
-			return string.Format("Amazing... {0} Ends the Challenge with a perfect win!", BackendService.ServerHelper.Server.CurrentUserInfo.Username, enemyName);
+			return string.Format("Amazing... {0} Ends the Challenge with a perfect win!", ServerHelper.Server.CurrentUserInfo.Username, enemyName);
 		}
 	}
 }

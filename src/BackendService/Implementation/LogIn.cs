@@ -148,7 +148,7 @@ namespace BackendService.Implementation
 
             yield return SendAuthVars();
 
-            var profileFetcher = new UserProfileFetcher(null, null, login: true);
+            var profileFetcher = new UserProfileFetcher(null, null, getSelf: true);
             yield return profileFetcher;
             UserInfo = profileFetcher.UserInfo;
 

@@ -580,7 +580,7 @@ namespace BackendService.Implementation {
 			}
 		}
 		private static void SubscribeUserStatus(CaseInsensetiveString username) {
-			var op = new SubscribeStatusOperation(username, subscribe: true);
+			var op = new SubscribeStatusOperation(username, isSubscribed: true);
 			op.OnDone += delegate {
 				statusDictionary[username] = op.CurrentStatus;
 			};

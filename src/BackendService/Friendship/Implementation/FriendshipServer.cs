@@ -8,6 +8,15 @@ namespace BackendService.Friendship.Implementation
     /// </summary>
     public class FriendshipServer : BackendService.Implementation.SingletonBehaviour<FriendshipServer, FriendshipServerAPI>, FriendshipServerAPI
     {
+        [System.Obsolete("Friendship system dropped.")]
+        public IAsyncOperation SendFriendRequest(Request request) { return null; }
+
+        [System.Obsolete("Friendship system dropped.")]
+        public IAsyncOperation AcceptFriendRequest(Request request) { return null; }
+
+        [System.Obsolete("Friendship system dropped.")]
+        public IAsyncOperation RejectFriendRequest(Request request) { return null; }
+
         public IEnumerable<Request> Requests
         {
             get { return new Request[0]; }

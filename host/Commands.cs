@@ -1,0 +1,73 @@
+// The host's typed commands (the README lists them). Each prints what it shows, then "ok", or
+// "error: ..." when it cannot be done.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	public class Commands
+	{
+		public bool Quit { get; private set; }
+
+		public void Run(string line)
+		{
+			var parts = line.Trim().Split(new[] { ' ' }, 2);
+			string arg = parts.Length > 1 ? parts[1] : "";
+			try
+			{
+				switch (parts[0])
+				{
+				case "": return;
+				case "frames": Frames(int.Parse(arg)); break;
+				case "wait": Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / Time.Step)); break;
+				case "scene": UnityEngine.Application.LoadLevel(arg); Frames(2); break;
+				case "show": Show(); break;
+				case "quit": Quit = true; break;
+				default: throw new ArgumentException("unknown command " + parts[0]);
+				}
+				Console.WriteLine("ok");
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("error: " + e.Message);
+			}
+		}
+
+		/// <summary>Runs frames at the game's pace: a frame takes at least its time step.</summary>
+		public void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				var watch = Stopwatch.StartNew();
+				EnginePlayer.RunFrame();
+				int left = (int)(Time.Step * 1000 - watch.ElapsedMilliseconds);
+				if (left > 0)
+					System.Threading.Thread.Sleep(left);
+			}
+		}
+
+		/// <summary>The scene, every visible text (labels, inputs, text meshes) and the log's tail.</summary>
+		void Show()
+		{
+			Console.WriteLine("scene: " + UnityEngine.Application.loadedLevelName);
+			foreach (var component in UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>())
+			{
+				var text = component.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
+				var field = component.GetType().GetField("text", BindingFlags.Public | BindingFlags.Instance);
+				object value = text != null && text.PropertyType == typeof(string) ? text.GetValue(component, null)
+					: field != null && field.FieldType == typeof(string) ? field.GetValue(component) : null;
+				var behaviour = component as Behaviour;
+				if (value != null && (behaviour == null || behaviour.enabled))
+					Console.WriteLine(component.GetType().Name + " " + Path(component.transform) + ": " + value.ToString().Replace("\n", "\\n"));
+			}
+			foreach (var line in UnityEngine.Debug.Tail(8))
+				Console.WriteLine("log: " + line.Split('\n')[0]);
+		}
+
+		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+	}
+}

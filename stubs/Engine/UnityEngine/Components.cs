@@ -1,0 +1,27 @@
+// Stand-in for Unity's built-in components (Unity is not available here): they keep the state the
+// game sets and reads; nothing is drawn or played.
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material material;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1;
+		public bool loop;
+		public bool isPlaying { get; private set; }
+
+		public void Play() { isPlaying = clip != null; }
+		public void Stop() { isPlaying = false; }
+		public void PlayOneShot(AudioClip clip) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+	}
+
+	public class Animation : Behaviour { }
+
+	public class ParticleSystem : Component { }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace Tests.Support
+{
+	/// <summary>
+	/// A player: the host program in its own process, joined to the given servers, with its own
+	/// PlayerPrefs file. Run types a command and returns what the host printed for it.
+	/// </summary>
+	public sealed class HostProcess : IDisposable
+	{
+		readonly Process process;
+		readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+		public HostProcess(string backendAddress, string prefsFile = null)
+		{
+			var info = new ProcessStartInfo("mono", Path.Combine(Root, "host", "bin", "Host.exe")) {
+				UseShellExecute = false,
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				WorkingDirectory = Path.GetTempPath(),
+			};
+			info.EnvironmentVariables["BACKEND_ADDRESS"] = backendAddress;
+			info.EnvironmentVariables["PLAYERPREFS_FILE"] = prefsFile ?? Path.GetTempFileName() + ".json";
+			process = Process.Start(info);
+			process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+			process.ErrorDataReceived += (s, e) => { };
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			Run("frames 1");
+		}
+
+		public static string Root
+		{
+			get
+			{
+				var dir = AppDomain.CurrentDomain.BaseDirectory;
+				while (!File.Exists(Path.Combine(dir, "Game.sln")))
+					dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+				return dir;
+			}
+		}
+
+		public string Run(string command, int timeoutSeconds = 60)
+		{
+			process.StandardInput.WriteLine(command);
+			var output = new StringBuilder();
+			string line;
+			while (lines.TryTake(out line, TimeSpan.FromSeconds(timeoutSeconds)))
+			{
+				if (line == "ok")
+					return output.ToString();
+				if (line.StartsWith("error: "))
+					throw new InvalidOperationException(command + ": " + line);
+				output.AppendLine(line);
+			}
+			throw new TimeoutException(command + " gave no answer; so far:\n" + output);
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				process.StandardInput.WriteLine("quit");
+				if (!process.WaitForExit(5000))
+					process.Kill();
+			}
+			catch (InvalidOperationException)
+			{
+			}
+		}
+	}
+}
