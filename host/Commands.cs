@@ -25,6 +25,8 @@ namespace Host
 				case "frames": Frames(int.Parse(arg)); break;
 				case "wait": Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / Time.Step)); break;
 				case "scene": UnityEngine.Application.LoadLevel(arg); Frames(2); break;
+				case "click": Press(arg); break;
+				case "type": Type(arg); break;
 				case "show": Show(); break;
 				case "quit": Quit = true; break;
 				default: throw new ArgumentException("unknown command " + parts[0]);
@@ -48,6 +50,35 @@ namespace Host
 				if (left > 0)
 					System.Threading.Thread.Sleep(left);
 			}
+		}
+
+		/// <summary>An active object by name or path: "Name", or "Parent/Child" for one of the same name.</summary>
+		static GameObject Named(string name)
+		{
+			var found = UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>()
+				.FirstOrDefault(t => t.gameObject.activeInHierarchy && (t.name == name || Path(t).EndsWith("/" + name)));
+			if (found == null)
+				throw new ArgumentException("no active object " + name);
+			return found.gameObject;
+		}
+
+		/// <summary>A tap on the object through NGUI's camera, then a frame for it to act.</summary>
+		void Press(string name)
+		{
+			if (!UICamera.Click(Named(name)))
+				throw new ArgumentException(name + " takes no clicks now");
+			Frames(1);
+		}
+
+		/// <summary>type NAME TEXT: replaces an input's text; a trailing "\n" submits it as Enter does.</summary>
+		void Type(string arg)
+		{
+			var parts = arg.Split(new[] { ' ' }, 2);
+			string text = parts.Length > 1 ? parts[1] : "";
+			bool submit = text.EndsWith("\\n");
+			if (!UICamera.Type(Named(parts[0]), submit ? text.Substring(0, text.Length - 2) : text, submit))
+				throw new ArgumentException(parts[0] + " takes no typing now");
+			Frames(1);
 		}
 
 		/// <summary>The scene, every visible text (labels, inputs, text meshes) and the log's tail.</summary>

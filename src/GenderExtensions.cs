@@ -21,6 +21,19 @@ public static class GenderExtensions
     }
 
     /// <summary>
+    /// The backend's gender (UserInfo "sex"): Male and Female keep their meaning, any other value
+    /// is Unknown.
+    /// </summary>
+    public static BackendService.Gender ToBackendGender(this Gender gender)
+    {
+        if (gender == Gender.Male)
+            return BackendService.Gender.Male;
+        if (gender == Gender.Female)
+            return BackendService.Gender.Female;
+        return BackendService.Gender.Unknown;
+    }
+
+    /// <summary>
     /// Any id other than 0 maps to Male. The receiver value is ignored.
     /// </summary>
     public static Gender FromId(this Gender gender, int genderId)

@@ -440,7 +440,7 @@ public class Inventory
 	{
         items.ForEach(item =>
         {
-            if (item.StoreItem.customizationStyle != CustomizationStyle.NoStyle
+            if (item.StoreItem.customizationStyle != CustomizationStyle.NoneStyle
                 && item.IsEquipped)
             {
                 configStringBuilder.Append("|");
@@ -456,7 +456,7 @@ public class Inventory
     {
         items.ForEach(item =>
         {
-            if (item.StoreItem.customizationStyle != CustomizationStyle.NoStyle
+            if (item.StoreItem.customizationStyle != CustomizationStyle.NoneStyle
                 && item.IsEquipped)
             {
                 configStringBuilder.Append("|");

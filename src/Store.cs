@@ -479,26 +479,13 @@ public class StoreItem {
     }
 
     /// <summary>
-    /// "Hair_2" becomes "Hair", and "Hair" is unchanged. Everything from the last underscore on is
-    /// cut, so "Long_Hair" becomes "Long".
-    /// </summary>
-    private static string CalculateOriginalMeshName(string meshName) {
-        int indexOfLastUnderScore = meshName.LastIndexOf('_');
-        if (indexOfLastUnderScore < 0) {
-            return meshName;
-        }
-
-        return meshName.Substring(0, indexOfLastUnderScore);
-    }
-
-    /// <summary>
     /// Only cut versions are added. The count is read after Add, so the second mesh becomes
     /// "Hair_2", which is its position plus one.
     /// </summary>
     public bool TryAdd(StoreItemMesh meshArg) {
         if (StoreItemMesh.IsMeshCutVersion(meshArg)) {
             this.meshes.Add(meshArg);
-            meshArg.name = CalculateOriginalMeshName(meshArg.name) + "_" + this.meshes.Count;
+            meshArg.name = StoreItemMesh.CalculateOriginalMeshName(meshArg.name) + "_" + this.meshes.Count;
             return true;
         }
         else {

@@ -57,7 +57,7 @@ namespace PlayerInfoFixer
 
         private ItemInfo AddBodyBelt()
         {
-            return playerInfo.inventory.PurchaseCustomizationItem(playerInfo.Gender == Gender.Boy ? torsobeltStyles.BlackBeltBoy : torsobeltStyles.BlackBeltGirl, CustomizationStyle.BodyBeltStyle);
+            return playerInfo.inventory.PurchaseCustomizationItem(playerInfo.Gender == Gender.Male ? torsobeltStyles.BodyBelt_male : torsobeltStyles.BodyBelt_female, CustomizationStyle.BodyBeltStyle);
         }
 
         private void ShowBodyBelt()

@@ -26,7 +26,7 @@ namespace UnityEngine
 		{
 			this.name = name;
 			isAsset = EnginePlayer.BuildingAsset;
-			transform = (Transform)AddComponent(typeof(Transform));
+			transform = (Transform)Component.Create(typeof(Transform), this);
 			EnginePlayer.Register(this);
 		}
 

@@ -2,8 +2,8 @@
 // scene layouts are plain JSON: an object tree of
 //   { "name", "active", "layer", "tag", "position", "rotation" (Euler), "scale",
 //     "components": { "TypeName": { "field": value, ... } }, "children": [ ... ] }
-// where a value for an engine object is "#Root/Child" (an object of the same file) or "@Path"
-// (a resource). Resources.Load reads Resources/<path>.json beside the game; an asset file that is
+// where a value for an engine object is "#Root/Child" (an object of the same file; "#Root/Child:Type"
+// for one of its components) or "@Path" (a resource). Resources.Load reads Resources/<path>.json beside the game; an asset file that is
 // not an object tree (e.g. {}) is a blank placeholder of the asked type (missing art).
 using System;
 using System.Collections;
@@ -113,7 +113,7 @@ namespace UnityEngine
 			var components = json["components"] as JObject;
 			if (components != null)
 				foreach (var property in components.Properties())
-					if (property.Name != "Transform")
+					if (go.components.All(c => c.GetType() != TypeNamed(property.Name)))
 						go.AddComponent(TypeNamed(property.Name));
 			if (json["children"] != null)
 				foreach (JObject child in json["children"])
@@ -225,6 +225,13 @@ namespace UnityEngine
 		{
 			if (reference.StartsWith("@"))
 				return Load(reference.Substring(1), type);
+			// "#Root/Child:Type" names one component of the object.
+			int colon = reference.LastIndexOf(':');
+			if (colon > 0)
+			{
+				type = TypeNamed(reference.Substring(colon + 1));
+				reference = reference.Substring(0, colon);
+			}
 			var parts = reference.TrimStart('#').Split(new[] { '/' }, 2);
 			var root = roots.FirstOrDefault(r => r.name == parts[0]) ?? GameObject.Find(parts[0]);
 			if (root == null)

@@ -1,0 +1,65 @@
+using BackendService;
+using UnityEngine;
+
+/// <summary>
+/// The LogIn scene. It logs in with what was typed, or by itself with the credentials sign-up left
+/// behind or those saved by the last log-in. A log-in saves the credentials, hands the player's
+/// info to InfoHolder, goes online and loads the Saloon (which sends a first log-in on to the
+/// Tutorial). A failure shows the server's reason and gives the form back.
+/// </summary>
+public class LogInSceneLogic : MonoBehaviour
+{
+	public UIInput EmailInput;
+	public UIInput PasswordInput;
+	public UILabel StatusLabel;
+	public GameObject Form;
+
+	Credentials credentials;
+
+	void Start()
+	{
+		var remembered = AutoLoginWithCredentials.Take() ?? Credentials.GetSaved();
+		if (remembered != null)
+			LogIn(remembered);
+	}
+
+	public void OnLogInPressed()
+	{
+		LogIn(new Credentials(EmailInput.value.Trim(), PasswordInput.value));
+	}
+
+	public void OnSignUpPressed()
+	{
+		UnitySingleton<SceneTraversal>.Instance.MoveToSignUpScene();
+	}
+
+	void LogIn(Credentials credentials)
+	{
+		this.credentials = credentials;
+		NGUtils.SetEnabledForAllWidgets(Form.transform, false);
+		StatusLabel.text = "Logging In...";
+		ServerHelper.Server.LogIn(credentials);
+	}
+
+	/// <summary>LogIn gives nothing to wait on, so the session status is followed each frame.</summary>
+	void Update()
+	{
+		if (credentials == null)
+			return;
+		switch (ServerHelper.Server.SessionStatus) {
+		case SessionStatus.NotLoggedIn:
+			credentials = null;
+			StatusLabel.text = ServerHelper.Server.LogInException.Message;
+			NGUtils.SetEnabledForAllWidgets(Form.transform, true);
+			break;
+		case SessionStatus.LoggedIn:
+			Credentials.Save(credentials);
+			credentials = null;
+			StatusLabel.text = "Logged In!";
+			InfoHolder.SetInitialPlayerInfo(ServerHelper.Server.CurrentUserInfo.PlayerInfo);
+			PhotonSingleton<CloudConnect>.Instance.Connect();
+			UnitySingleton<SceneTraversal>.Instance.MoveToSaloonScene();
+			break;
+		}
+	}
+}
