@@ -27,6 +27,11 @@ namespace Host
 				case "scene": UnityEngine.Application.LoadLevel(arg); Frames(2); break;
 				case "click": Press(arg); break;
 				case "type": Type(arg); break;
+				case "drag": Drag(arg); break;
+				case "gui": GUI.Press(arg); Frames(1); break;
+				case "key": Key(arg); break;
+				case "mouse": Mouse(arg); break;
+				case "tilt": Input.acceleration.y = Number(arg); Frames(1); break;
 				case "show": Show(); break;
 				case "quit": Quit = true; break;
 				default: throw new ArgumentException("unknown command " + parts[0]);
@@ -81,6 +86,35 @@ namespace Host
 			Frames(1);
 		}
 
+		static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
+
+		/// <summary>drag DX [NAME]: a horizontal drag by DX pixels on NAME (the Saloon's background by default).</summary>
+		void Drag(string arg)
+		{
+			var parts = arg.Split(' ');
+			var target = Named(parts.Length > 1 ? parts[1] : "SaloonManager");
+			if (!UICamera.Drag(target, new Vector2(Number(parts[0]), 0)))
+				throw new ArgumentException("nothing takes the drag");
+			Frames(1);
+		}
+
+		/// <summary>key NAME down|up (NAME as in KeyCode).</summary>
+		void Key(string arg)
+		{
+			var parts = arg.Split(' ');
+			Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[0], true), parts[1] == "down");
+			Frames(1);
+		}
+
+		/// <summary>mouse X Y down|up: the pointer moves there and the left button goes down or up.</summary>
+		void Mouse(string arg)
+		{
+			var parts = arg.Split(' ');
+			Input.mousePosition = new Vector3(Number(parts[0]), Number(parts[1]), 0);
+			Input.SetKey(KeyCode.Mouse0, parts[2] == "down");
+			Frames(1);
+		}
+
 		/// <summary>The scene, every visible text (labels, inputs, text meshes) and the log's tail.</summary>
 		void Show()
 		{
@@ -95,6 +129,8 @@ namespace Host
 				if (value != null && (behaviour == null || behaviour.enabled))
 					Console.WriteLine(component.GetType().Name + " " + Path(component.transform) + ": " + value.ToString().Replace("\n", "\\n"));
 			}
+			foreach (var line in GUI.Drawn)
+				Console.WriteLine("gui " + line);
 			foreach (var line in UnityEngine.Debug.Tail(8))
 				Console.WriteLine("log: " + line.Split('\n')[0]);
 		}

@@ -13,6 +13,8 @@ namespace Host
 
 		public static void Install()
 		{
+			// The game's scripts, which the layouts name.
+			System.Reflection.Assembly.Load("Game");
 			EnginePlayer.SceneNames = Directory.GetFiles(Folder, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n).ToArray();
 			EnginePlayer.SceneBuilder = name => {
 				string file = Path.Combine(Folder, name + ".json");

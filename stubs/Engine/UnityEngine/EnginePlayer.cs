@@ -40,8 +40,6 @@ namespace UnityEngine
 		public static Func<string, bool> SceneBuilder;
 		/// <summary>The scenes in build order, for level indices.</summary>
 		public static string[] SceneNames = new string[0];
-		/// <summary>Called between the OnGUI calls of a frame (IMGUI keeps its state there).</summary>
-		internal static Action BeginGUI, EndGUI;
 		/// <summary>Moves rigid bodies and reports contacts once a frame, after FixedUpdate.</summary>
 		internal static Action PhysicsStep = Physics.Step;
 
@@ -344,11 +342,9 @@ namespace UnityEngine
 					Step(c);
 			RunInvocations();
 			Each("LateUpdate");
-			if (BeginGUI != null)
-				BeginGUI();
+			GUI.BeginFrame();
 			Each("OnGUI");
-			if (EndGUI != null)
-				EndGUI();
+			GUI.EndFrame();
 			foreach (var c in coroutines.Where(c => c.waitFor is WaitForEndOfFrame && !c.done).ToArray())
 				Step(c);
 			foreach (var entry in destroyQueue.Where(e => Time.time >= e.Value).ToArray())
@@ -357,6 +353,7 @@ namespace UnityEngine
 				if (entry.Key)
 					entry.Key.DestroyNow();
 			}
+			Input.EndFrame();
 			if (pendingLevel != null)
 			{
 				string level = pendingLevel;

@@ -3,8 +3,9 @@
 //   { "name", "active", "layer", "tag", "position", "rotation" (Euler), "scale",
 //     "components": { "TypeName": { "field": value, ... } }, "children": [ ... ] }
 // where a value for an engine object is "#Root/Child" (an object of the same file; "#Root/Child:Type"
-// for one of its components) or "@Path" (a resource). Resources.Load reads Resources/<path>.json beside the game; an asset file that is
-// not an object tree (e.g. {}) is a blank placeholder of the asked type (missing art).
+// for one of its components) or "@Path" (a resource). Resources.Load reads Resources/<path>.json
+// beside the game; an asset file that is not an object tree is a blank placeholder (missing art)
+// of the type it names ({"type": ...}) or, for {}, of the asked type.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,7 +49,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					asset = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(Asset) : type, true);
+					var named = json is JObject ? (string)json["type"] : null;
+					asset = (Object)Activator.CreateInstance(named != null ? TypeNamed(named) : type == typeof(Object) ? typeof(Asset) : type, true);
 					asset.name = Path.GetFileName(path);
 					loaded[path + ":" + type.Name] = asset;
 				}
