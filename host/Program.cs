@@ -13,6 +13,8 @@ namespace Host
 	{
 		public static int Main(string[] args)
 		{
+			// Sockets, requests and the servers all wait on pool threads; Mono adds them slowly.
+			ThreadPool.SetMinThreads(32, 32);
 			Servers.StandInServer servers = null;
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BACKEND_ADDRESS")))
 			{

@@ -15,6 +15,12 @@ namespace Tests.Support
 		readonly Process process;
 		readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 
+		static HostProcess()
+		{
+			// Each host's output readers hold pool threads; the in-process servers need free ones.
+			System.Threading.ThreadPool.SetMinThreads(64, 64);
+		}
+
 		public HostProcess(string backendAddress, string prefsFile = null)
 		{
 			var info = new ProcessStartInfo("mono", Path.Combine(Root, "host", "bin", "Host.exe")) {
@@ -59,6 +65,16 @@ namespace Tests.Support
 				output.AppendLine(line);
 			}
 			throw new TimeoutException(command + " gave no answer; so far:\n" + output);
+		}
+
+		/// <summary>Lets the game run until `show` prints the text; returns that output.</summary>
+		public string Until(string text, int seconds = 20)
+		{
+			string shown = "";
+			for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(seconds); Run("wait 0.25"))
+				if ((shown = Run("show")).Contains(text))
+					return shown;
+			throw new Xunit.Sdk.XunitException("\"" + text + "\" never showed; last:\n" + shown);
 		}
 
 		public void Dispose()
