@@ -629,7 +629,7 @@ namespace BackendService.Implementation {
 		/// The list is emptied afterwards.
 		/// </summary>
 		private void CancelAllOperations() {
-			foreach (var op in operations) {
+			foreach (var op in operations.ToArray()) {
 				try {
 					op.Cancel();
 				} catch (Exception) {}
