@@ -29,6 +29,7 @@ namespace Host
 				case "type": Type(arg); break;
 				case "drag": Drag(arg); break;
 				case "gui": GUI.Press(arg); Frames(1); break;
+				case "guitype": GUI.Type(int.Parse(arg.Split(' ')[0]), arg.Substring(arg.IndexOf(' ') + 1)); Frames(1); break;
 				case "key": Key(arg); break;
 				case "mouse": Mouse(arg); break;
 				case "tilt": Input.acceleration.y = Number(arg); Frames(1); break;
@@ -115,7 +116,7 @@ namespace Host
 			Frames(1);
 		}
 
-		/// <summary>The scene, every visible text (labels, inputs, text meshes) and the log's tail.</summary>
+		/// <summary>The scene, every visible text (labels, inputs, text meshes), slider and toggle values and the log's tail.</summary>
 		void Show()
 		{
 			Console.WriteLine("scene: " + UnityEngine.Application.loadedLevelName);
@@ -125,12 +126,14 @@ namespace Host
 				var field = component.GetType().GetField("text", BindingFlags.Public | BindingFlags.Instance);
 				object value = text != null && text.PropertyType == typeof(string) ? text.GetValue(component, null)
 					: field != null && field.FieldType == typeof(string) ? field.GetValue(component) : null;
+				if (component is UISlider) value = ((UISlider)component).value.ToString(CultureInfo.InvariantCulture);
+				if (component is UIToggle) value = ((UIToggle)component).value ? "on" : "off";
 				var behaviour = component as Behaviour;
 				if (value != null && (behaviour == null || behaviour.enabled))
 					Console.WriteLine(component.GetType().Name + " " + Path(component.transform) + ": " + value.ToString().Replace("\n", "\\n"));
 			}
 			foreach (var line in GUI.Drawn)
-				Console.WriteLine("gui " + line);
+				Console.WriteLine("gui " + line.Replace("\n", "\\n"));
 			foreach (var line in UnityEngine.Debug.Tail(8))
 				Console.WriteLine("log: " + line.Split('\n')[0]);
 		}

@@ -46,6 +46,8 @@ namespace Host
 			}
 			if (servers != null)
 				servers.Stop();
+			// The game's socket threads (the backend pinger among them) would keep the process alive.
+			Environment.Exit(0);
 			return 0;
 		}
 	}

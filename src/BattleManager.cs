@@ -198,7 +198,7 @@ internal sealed class BattleManager : PhotonSingleton<BattleManager>
 
         if (playerEquippedPowerup != null)
         {
-            if (playerEquippedPowerup.IsUsed || playerEquippedPowerup.AutoUse)
+            if (playerEquippedPowerup.AutoUse)
             {
                 Player.GetComponent<PowerupsPouch>().RemovePowerupFromInventory();
             }

@@ -65,8 +65,8 @@ public class BattlePlayerController : Photon.MonoBehaviour
     public BattlePlayerController EnemyController
     {
         // This is looked up through BattleManager on every access and never cached, so the enemy
-        // must already be registered there.
-        get { return PhotonSingleton<BattleManager>.Instance.Enemy.GetComponent<BattlePlayerController>(); }
+        // must already be registered there. The Enemy's enemy is the Player.
+        get { var bm = PhotonSingleton<BattleManager>.Instance; return (gameObject == bm.Enemy ? bm.Player : bm.Enemy).GetComponent<BattlePlayerController>(); }
     }
 
     public Vector3 Velocity { get; set; }

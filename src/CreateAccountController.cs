@@ -35,7 +35,7 @@ public class CreateAccountController : MonoBehaviour
         userInfo.EMail = eMailInput.value;
         userInfo.Mobile = mobileNumberInput.value;
         
-        userInfo.Gender = (Gender)EnumDesc<Gender>.GetValue(genderPopup.value);
+        userInfo.Gender = EnumDesc<Gender>.GetValue(genderPopup.value).ToBackendGender();
         // BirthDate is parsed straight into the field. On failure it returns before any request is
         // sent, so the widgets stay enabled.
         if(!System.DateTime.TryParse(birthDateInput.value , out userInfo.BirthDate))

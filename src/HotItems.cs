@@ -13,5 +13,13 @@ internal enum HotItems {
     [Description("Leather Slipper unisex")]LeatherSlipper,
     [Description("Smelly Slipper unisex")]SmellySlipper,
     [Description("Steel Pot unisex")]SteelPot,
-    [Description("Water Bottle unisex")]WaterBottle
+    [Description("Water Bottle unisex")]WaterBottle,
+    [Description("Ghost Lock male")]GhostLockHotItem,
+    [Description("Ghost Lock female")]FemaleGhostLockHotItem,
+    [Description("Horse Speed male")]AddHorseSpeedHotItem,
+    [Description("Horse Speed female")]FemaleAddHorseSpeedItem,
+    [Description("Sonient Potion unisex")]SonientPotionHotItem,
+    [Description("Chill Potion unisex")]ChillPotionHotItem,
+    [Description("Heal Potion 2 unisex")]HealPotionVer2HotItem,
+    [Description("Controller Scrambler unisex")]ControllerScramblerHotItem
 }

@@ -2,10 +2,10 @@ using BackendService;
 using UnityEngine;
 
 /// <summary>
-/// The LogIn scene. It logs in with what was typed, or by itself with the credentials sign-up left
-/// behind or those saved by the last log-in. A log-in saves the credentials, hands the player's
-/// info to InfoHolder, goes online and loads the Saloon (which sends a first log-in on to the
-/// Tutorial). A failure shows the server's reason and gives the form back.
+/// The LogIn scene. It logs in with what was typed or with a social account, or by itself with the
+/// credentials sign-up left behind or those saved by the last log-in. A log-in saves the
+/// credentials, hands the player's info to InfoHolder, goes online and loads the Saloon (which
+/// sends a first log-in on to the Tutorial). A failure shows the server's reason and gives the form back.
 /// </summary>
 public class LogInSceneLogic : MonoBehaviour
 {
@@ -18,7 +18,7 @@ public class LogInSceneLogic : MonoBehaviour
 
 	void Start()
 	{
-		var remembered = AutoLoginWithCredentials.Take() ?? Credentials.GetSaved();
+		var remembered = AutoLoginWithCredentials.Take() ?? SignedUpSocialAccount() ?? Credentials.GetSaved();
 		if (remembered != null)
 			LogIn(remembered);
 	}
@@ -31,6 +31,37 @@ public class LogInSceneLogic : MonoBehaviour
 	public void OnSignUpPressed()
 	{
 		UnitySingleton<SceneTraversal>.Instance.MoveToSignUpScene();
+	}
+
+	public void OnTwitterPressed() { LogInWithSocial(SocialService.Twitter); }
+	public void OnInstagramPressed() { LogInWithSocial(SocialService.Instagram); }
+	public void OnFacebookPressed() { LogInWithSocial(SocialService.Facebook); }
+
+	/// <summary>A social account linked to a user logs in; a new one goes to sign-up to get a user.</summary>
+	void LogInWithSocial(SocialService service)
+	{
+		NGUtils.SetEnabledForAllWidgets(Form.transform, false);
+		var dialog = ((GameObject)Instantiate(Resources.Load("Prefabs/Dialogs/LogInWithSocial"))).GetComponent<LogInWithSocialDialog>();
+		dialog.SocialService = service;
+		dialog.OnDone += account => {
+			Destroy(dialog.gameObject);
+			NGUtils.SetEnabledForAllWidgets(Form.transform, true);
+			if (account != null && account.IsReadyToLogIn)
+				LogIn(new Credentials(account));
+			else if (account != null) {
+				SocialLinkingInfoHolder.IsLinkingSocial = true;
+				SocialLinkingInfoHolder.SocialAccount = account;
+				OnSignUpPressed();
+			}
+		};
+	}
+
+	/// <summary>The social account sign-up has just linked to a new user, taken once.</summary>
+	static Credentials SignedUpSocialAccount()
+	{
+		var account = SocialLinkingInfoHolder.IsLinkingSocial ? SocialLinkingInfoHolder.SocialAccount : null;
+		SocialLinkingInfoHolder.IsLinkingSocial = false;
+		return account != null && account.IsReadyToLogIn ? new Credentials(account) : null;
 	}
 
 	void LogIn(Credentials credentials)

@@ -5,7 +5,6 @@ using System.Linq;
 using BackendService;
 using BackendService.Notification;
 using BackendService.Notification.Implementation;
-using BackendService.Waiting;
 using UnityEngine;
 
 /// <summary>

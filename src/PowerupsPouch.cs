@@ -112,7 +112,7 @@ public class PowerupsPouch : MonoBehaviour
             {
                 // Throwables go to the weapon selector, while throwable powerups are remembered by
                 // prefab name for the controller.
-                if (powerup.type == PowerupTypes.Throwable)
+                if (powerup.type == PowerupTypes.WeaponPowerup)
                     wsm.WeaponPowerup = Item;
                 else if (powerup.type == PowerupTypes.ThrowablePowerup)
                     bpc.PowerupName = item.PrefabName;

@@ -153,7 +153,7 @@ public class RewardsGiver
             template = "Congrats! You got {0} Yellow Coins and {1} Red Coins, keep it up";
         notifications.Add(new Notification(
                               NotificationType.Reward,
-                              message: String.Format(template, yellowCoins, redCoins),
+                              rewardNotificationText: String.Format(template, yellowCoins, redCoins),
                               at: reward.At));
         processedRewards.Add(reward);
     }
@@ -196,7 +196,7 @@ public class RewardsGiver
         shouldSavePlayerInfo = true;
         notifications.Add(new Notification(
                               NotificationType.HotItemReward,
-                              message:
+                              rewardNotificationText:
                                   String.Format(
                                       "We missed you the past few days! Here is a {0} to show how much we did",
                                       itemInfo.Name,
@@ -214,7 +214,7 @@ public class RewardsGiver
         shouldSavePlayerInfo = true;
         notifications.Add(new Notification(
                               NotificationType.Reward,
-                              message:
+                              rewardNotificationText:
                                   String.Format(
                                       "Congrats! You got {0} Yellow Coins, because you liked our page on Facebook",
                                       yellowCoins),
@@ -233,7 +233,7 @@ public class RewardsGiver
         shouldSavePlayerInfo = true;
         notifications.Add(new Notification(
                               NotificationType.Reward,
-                              message:
+                              rewardNotificationText:
                               String.Format(
                                   "Congrats! You got {0} Yellow Coins, because you invited {1} of your Facebook friends",
                                   yellowCoins,

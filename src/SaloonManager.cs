@@ -101,7 +101,7 @@ public class SaloonManager : Photon.MonoBehaviour
 	/// </summary>
 	public void SetMyPlayerBusy(bool isBusy)
 	{
-		ServerHelper.Server.MyStatus = isBusy ? PlayerStatus.Playing : PlayerStatus.OnSaloon;
+		ServerHelper.Server.MyStatus = isBusy ? PlayerStatus.InBattle : PlayerStatus.InSaloon;
 
 		if(PhotonNetwork.connected)
 		{

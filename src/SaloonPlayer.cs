@@ -83,7 +83,6 @@ public class SaloonPlayer
 			switch(powerupInfo.StoreItem.displayMode)
 			{
 				case DisplayMode.Sprite2D:
-				case DisplayMode.Mesh2D:
 					return null;
 			}
 

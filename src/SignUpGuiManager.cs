@@ -240,6 +240,7 @@ public class SignUpGuiManager : MonoBehaviour
             Debug.Log("Back slash detected.");
             nickname = nickname.Substring(0, indexBackSlash);
             mNickName.value = nickname;
+            NGUtils.SetEnabledForAllWidgets(nicknamePage.transform, true);
             return false;
         }
 

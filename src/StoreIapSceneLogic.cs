@@ -104,7 +104,7 @@ public class StoreIapSceneLogic : MonoBehaviour
 
         ItemsRoot.Reposition();
 
-        ItemsRoot.GetComponent<UIDraggablePanel>().Invoke("ResetReposition", 0.01f);
+        ItemsRoot.GetComponent<UIDraggablePanel>().Invoke("ResetPosition", 0.01f);
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Works on a copy of the player info. Purchases and equips reach the cache only through the
-/// deferred upload on Back.
+/// deferred upload when the scene is left.
 /// </summary>
 public class StoreSceneLogic : MonoBehaviour
 {
@@ -601,6 +601,7 @@ public class StoreSceneLogic : MonoBehaviour
         if (UnitySingleton<LoadingIndicatorManager>.Instance.IsActive)
             return;
 
+        InfoHolder.PlayerInfoForDeferredUploading = _playerInfo;
         UnitySingleton<SceneTraversal>.Instance.MoveToStoreIapScene();
     }
 

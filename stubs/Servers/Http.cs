@@ -1,6 +1,6 @@
 // Stands in for the game backend's web server (the PHP endpoints and any other page the code requests):
 // requests are routed by path to the handlers registered with StandInServer.OnHttp. Form bodies
-// (urlencoded or multipart) and the query string are read into Form; file parts into Files.
+// (urlencoded or multipart) and the query string are read into Form; file parts into Files; cookies into Cookies.
 // Reply format agreed with the game's HttpRequestExecutor: "Success\n" + a JSON object, or an error text.
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,8 @@ namespace Servers
 		/// <summary>File parts of a multipart body, by field name.</summary>
 		public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 		public byte[] Body { get; internal set; }
+		/// <summary>The cookies the browser sent, by name.</summary>
+		public Dictionary<string, string> Cookies { get; } = new Dictionary<string, string>();
 		public BackendState State { get { return Server.State; } }
 
 		/// <summary>A form field, or null.</summary>
@@ -34,6 +36,10 @@ namespace Servers
 		public int Status = 200;
 		public string ContentType = "text/plain; charset=utf-8";
 		public string Body = string.Empty;
+		/// <summary>A binary body (an image...), sent instead of Body.</summary>
+		public byte[] Data;
+		/// <summary>More response headers (Location, Set-Cookie...).</summary>
+		public Dictionary<string, string> Headers = new Dictionary<string, string>();
 
 		/// <summary>"Success\n" followed by the JSON of data (an empty object when null).</summary>
 		public static HttpReply Success(object data = null)
@@ -63,6 +69,7 @@ namespace Servers
 					call.Body = body.ToArray();
 				}
 				ParseUrlEncoded(request.Url.Query.TrimStart('?'), call.Form);
+				foreach (WebSocketSharp.Net.Cookie cookie in request.Cookies) call.Cookies[cookie.Name] = cookie.Value;
 				string type = request.ContentType ?? string.Empty;
 				if (type.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
 					ParseUrlEncoded(Encoding.UTF8.GetString(call.Body), call.Form);
@@ -79,8 +86,9 @@ namespace Servers
 				Console.Error.WriteLine("Servers: /" + call.Path + " failed: " + ex);
 				reply = new HttpReply { Status = 500, Body = "Server error: " + ex.Message };
 			}
-			var bytes = Encoding.UTF8.GetBytes(reply.Body ?? string.Empty);
+			var bytes = reply.Data ?? Encoding.UTF8.GetBytes(reply.Body ?? string.Empty);
 			var response = e.Response;
+			foreach (var header in reply.Headers) response.AppendHeader(header.Key, header.Value);
 			response.StatusCode = reply.Status;
 			response.ContentType = reply.ContentType;
 			response.ContentLength64 = bytes.Length;

@@ -31,7 +31,7 @@ namespace Servers
 	{
 		public void Register(StandInServer server)
 		{
-			var relay = new PhotonRelay();
+			var relay = server.State.Area<PhotonRelay>();
 			server.AddService<PhotonRelaySocket>("/photon", b => b.Relay = relay);
 		}
 	}
@@ -65,7 +65,7 @@ namespace Servers
 		readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
 		int roomCounter;
 
-		/// <summary>Room names and their actor names, for tests (a copy).</summary>
+		/// <summary>Room names and their actor names, for tests: server.State.Area&lt;PhotonRelay&gt;().Rooms (a copy).</summary>
 		public Dictionary<string, string[]> Rooms
 		{
 			get

@@ -67,6 +67,15 @@ namespace Tests.Support
 			throw new TimeoutException(command + " gave no answer; so far:\n" + output);
 		}
 
+		/// <summary>Logs in through the LogIn form as an account made by Accounts.Add; waits for the Saloon.</summary>
+		public void LogIn(string name)
+		{
+			Run("type EmailInput " + name + "@example.com");
+			Run("type PasswordInput secret" + name);
+			Run("click LogInButton");
+			Until("NameLabel: " + name + "\\nLvl.");
+		}
+
 		/// <summary>Lets the game run until `show` prints the text; returns that output.</summary>
 		public string Until(string text, int seconds = 20)
 		{

@@ -59,8 +59,8 @@ namespace BackendService.Implementation
             if (OperationState != global::BackendService.OperationState.NotStarted)
                 throw new InvalidOperationException("Operation Already Started.");
             coroutine = new ExtendedCoroutine(MainRoutine());
-            Server.ServerSingleton.StartCoroutine(coroutine);
             OperationState = global::BackendService.OperationState.Waiting;
+            Server.ServerSingleton.StartCoroutine(coroutine);
         }
         public void Cancel()
         {

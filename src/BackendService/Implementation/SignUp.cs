@@ -72,8 +72,8 @@ namespace BackendService.Implementation {
 			var orderSender = new OrderSender(Service.Users, Command.UsersSetPlayerInfo, newPlayerInfo);
 			yield return orderSender;
 			if (orderSender.OperationState != OperationState.Success || !"OK".Equals(orderSender.ResponseOrder.Data)) {
-				// The failure message is the server's response data.
-				FinalizeExecution(OperationState.Fail, new System.Exception(orderSender.ResponseOrder.Data.ToString()));
+				// The failure message is the server's response data, or the send's own failure.
+				FinalizeExecution(OperationState.Fail, orderSender.ResponseOrder == null ? orderSender.Exception : new System.Exception(orderSender.ResponseOrder.Data.ToString()));
 				yield break;
 			}
 			

@@ -115,7 +115,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioClip : Object { }
+	public class AudioClip : Object
+	{
+		/// <summary>Seconds; a placeholder clip has no samples.</summary>
+		public float length { get { return 0; } }
+	}
 	public class Material : Object { }
 	public class Mesh : Object { }
 	public class RuntimeAnimatorController : Object { }

@@ -59,6 +59,7 @@ namespace UnityEngine
 		public static void Log(object message) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
+		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
@@ -80,7 +81,7 @@ namespace UnityEngine
 			{
 				if (values == null)
 					values = File.Exists(FilePath)
-						? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath))
+						? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, object>()
 						: new Dictionary<string, object>();
 				return values;
 			}
@@ -117,8 +118,8 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		/// <summary>The host's browser: it receives the URL the game opens (Application.OpenURL).</summary>
-		public static Action<string> Browser;
+		/// <summary>The browser that receives the URL the game opens (Application.OpenURL).</summary>
+		public static Action<string> Browser = WebBrowser.Open;
 
 		public static string loadedLevelName { get { return EnginePlayer.LoadedLevelName; } }
 		public static int loadedLevel { get { return Array.IndexOf(EnginePlayer.SceneNames, EnginePlayer.LoadedLevelName); } }

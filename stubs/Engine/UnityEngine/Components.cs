@@ -13,6 +13,8 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1;
 		public bool loop;
+		public bool playOnAwake = true;
+		public int priority = 128;
 		public bool isPlaying { get; private set; }
 
 		public void Play() { isPlaying = clip != null; }
@@ -23,5 +25,15 @@ namespace UnityEngine
 
 	public class Animation : Behaviour { }
 
-	public class ParticleSystem : Component { }
+	public class ParticleSystem : Component
+	{
+		public bool isPlaying { get; private set; }
+		public void Play() { isPlaying = true; }
+	}
+
+	/// <summary>Unity's legacy particle emitter: emit switches emission on or off.</summary>
+	public class ParticleEmitter : Component
+	{
+		public bool emit;
+	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (Unity is not available here): nothing is drawn; each
-// frame's controls are recorded for the host's `show`, and a button the host pressed (`gui
-// CAPTION`) returns true once, in the next OnGUI.
+// frame's controls are recorded for the host's `show`, a button the host pressed (`gui CAPTION`)
+// returns true once in the next OnGUI, and a text field the host typed into (`guitype N TEXT`)
+// returns the typed text once.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,6 +20,8 @@ namespace UnityEngine
 	{
 		static List<string> drawing = new List<string>();
 		static string pressed;
+		static int typedField, fieldCount;
+		static string typed;
 
 		public static bool enabled = true;
 		public static GUISkin skin = new GUISkin();
@@ -35,6 +38,7 @@ namespace UnityEngine
 		{
 			drawing = new List<string>();
 			enabled = true;
+			fieldCount = 0;
 		}
 
 		internal static void EndFrame() { Drawn = drawing.ToArray(); }
@@ -45,6 +49,24 @@ namespace UnityEngine
 			if (!Drawn.Contains("button: " + caption))
 				throw new System.ArgumentException("no button " + caption);
 			pressed = caption;
+		}
+
+		/// <summary>The host calls this: the Nth text field (from 1) of the last frame gets the text.</summary>
+		public static void Type(int field, string text)
+		{
+			if (field < 1 || field > Drawn.Count(d => d.StartsWith("text: ")))
+				throw new System.ArgumentException("no text field " + field);
+			typedField = field;
+			typed = text;
+		}
+
+		internal static string TextField(string text)
+		{
+			Draw("text", text);
+			if (++fieldCount != typedField)
+				return text;
+			typedField = 0;
+			return typed;
 		}
 
 		internal static void Draw(string kind, string text) { drawing.Add(kind + ": " + text); }
@@ -77,17 +99,8 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(text); }
 		public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw("label", text); }
 
-		public static string TextField(string text, params GUILayoutOption[] options)
-		{
-			GUI.Draw("text", text);
-			return text;
-		}
-
-		public static string TextArea(string text, params GUILayoutOption[] options)
-		{
-			GUI.Draw("text", text);
-			return text;
-		}
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.TextField(text); }
+		public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.TextField(text); }
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
 		{

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Only the layer name table. Unity's built-in layers, plus the user layers the game asks for
-    /// by name ("GUI", "BodyTriggers"); their numbers here are this stand-in's choice.
+    /// by name ("GUI", "BodyTriggers", "3D"); their numbers here are this stand-in's choice.
     /// </summary>
     public struct LayerMask
     {
@@ -18,6 +18,7 @@ namespace UnityEngine
             names[5] = "UI";
             names[8] = "GUI";
             names[9] = "BodyTriggers";
+            names[10] = "3D";
         }
 
         /// <summary>The layer's number, or -1 for an unknown name.</summary>

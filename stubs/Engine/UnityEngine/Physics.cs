@@ -151,6 +151,14 @@ namespace UnityEngine
 		}
 
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
+
+		/// <summary>Bodies do not turn here: torque and freezeRotation are kept only.</summary>
+		public bool freezeRotation;
+		public Vector3 angularVelocity;
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
+
+		public void MovePosition(Vector3 position) { transform.position = position; }
 	}
 
 	public static class Physics

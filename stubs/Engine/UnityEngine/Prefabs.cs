@@ -28,7 +28,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-		static string Root
+		internal static string Root
 		{
 			get { return Environment.GetEnvironmentVariable("RESOURCES_DIR") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"); }
 		}

@@ -1,0 +1,88 @@
+using System;
+using Servers;
+using Tests.Support;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The battle (J8): alice challenges bob in the Saloon, then shoots him down or he flees;
+	/// both return to the Saloon and the server holds the outcome.</summary>
+	public class BattleTests
+	{
+		static void Battle(Action<HostProcess, HostProcess> play, Action<PlayerInfo, PlayerInfo> check)
+		{
+			var server = new StandInServer();
+			var address = server.Start();
+			Accounts.Add(server, "alice");
+			Accounts.Add(server, "bob");
+			using (var alice = new HostProcess(address))
+			using (var bob = new HostProcess(address))
+			{
+				foreach (var name in new[] { "alice", "bob" }) {
+					var player = name == "alice" ? alice : bob;
+					player.Run("type EmailInput " + name + "@example.com");
+					player.Run("type PasswordInput secret" + name);
+					player.Run("click LogInButton");
+					player.Until("NameLabel: " + name);
+				}
+				alice.Until("NameLabel: bob");
+				alice.Run("wait 1.5");
+				alice.Run("drag -20");
+				alice.Run("wait 0.5");
+				alice.Run("click SaloonManager");
+				alice.Run("click ChallengeButton");
+				bob.Until("CounterLabel: 2");
+				play(alice, bob);
+				alice.Until("scene: Saloon");
+				bob.Until("scene: Saloon");
+			}
+			check(Accounts.Profile(server, "alice"), Accounts.Profile(server, "bob"));
+			server.Stop();
+		}
+
+		static void Fire(HostProcess player, string wait)
+		{
+			player.Run("mouse 100 100 down");
+			player.Run("mouse 100 100 up");
+			player.Run("wait " + wait);
+		}
+
+		[Fact]
+		public void ShotsLowerHealthOnBothHostsAndTheKillIsRecorded()
+		{
+			Battle((alice, bob) => {
+				string shown;
+				bool seenOnBoth = false;
+				for (int i = 0; i < 40 && (shown = alice.Run("show")).Contains("scene: BattleScene"); i++) {
+					if (!seenOnBoth && shown.Contains("EnemyHealthBar: 0.")) {
+						bob.Until("PlayerHealthBar: 0.");
+						seenOnBoth = true;
+					}
+					if (!shown.Contains("AmmoLabel: 0")) {
+						Fire(alice, "0.42");
+						continue;
+					}
+					alice.Run("tilt -0.2");
+					for (int bullet = 0; bullet < 6; bullet++)
+						Fire(alice, "0.35");
+					alice.Run("tilt -0.5");
+				}
+				Assert.True(seenOnBoth);
+			}, (alice, bob) => {
+				Assert.Equal(new[] { 1, 0 }, new[] { alice.wins, alice.losses });
+				Assert.True(alice.experience > 0 && alice.inventory.yellowCoins > 500);
+				Assert.Equal(new[] { 0, 1 }, new[] { bob.wins, bob.losses });
+				Assert.True(bob.inventory.yellowCoins < 500);
+			});
+		}
+
+		[Fact]
+		public void TheChallengedPlayerFleesAndLosesMoneyButNoExperienceIsGiven()
+		{
+			Battle((alice, bob) => bob.Run("click FleeButton"), (alice, bob) => {
+				Assert.Equal(new[] { 1, 0, 0, 512 }, new[] { alice.wins, alice.losses, alice.experience, alice.inventory.yellowCoins });
+				Assert.Equal(new[] { 0, 1, 0, 400 }, new[] { bob.wins, bob.losses, bob.experience, bob.inventory.yellowCoins });
+			});
+		}
+	}
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using BackendService;
+using BackendService.Implementation;
+using Servers;
+using Tests.Support;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The Saloon: log-in into it and logout (J2), two players' characters and profiles (J5),
+	/// public chat (J6) and the challenge (J7), each player a host process.</summary>
+	public class SaloonTests
+	{
+		static string Label(string name) { return "NameLabel: " + name + "\\nLvl.1"; }
+
+		static void LogIn(HostProcess player, string name)
+		{
+			player.Run("type EmailInput " + name + "@example.com");
+			player.Run("type PasswordInput secret" + name);
+			player.Run("click LogInButton");
+			player.Until(Label(name));
+		}
+
+		/// <summary>alice and bob in the Saloon, each seeing the other, bodies laid out.</summary>
+		static void TwoPlayers(Action<HostProcess, HostProcess> play)
+		{
+			var server = new StandInServer();
+			var address = server.Start();
+			Accounts.Add(server, "alice");
+			Accounts.Add(server, "bob");
+			using (var alice = new HostProcess(address))
+			using (var bob = new HostProcess(address))
+			{
+				LogIn(alice, "alice");
+				LogIn(bob, "bob");
+				alice.Until(Label("bob"));
+				bob.Until(Label("alice"));
+				alice.Run("wait 1.5");
+				play(alice, bob);
+			}
+			server.Stop();
+		}
+
+		[Fact]
+		public void LogInLoadsTheSaloonAndTheRoomAndSavedCredentialsLogInAgain()
+		{
+			var server = new StandInServer();
+			var address = server.Start();
+			Accounts.Add(server, "alice");
+			var prefs = Path.GetTempFileName() + ".json";
+			Func<bool> inRoom = () => server.State.Area<PhotonRelay>().Rooms.Values.Any(a => a.Contains("alice"));
+			using (var alice = new HostProcess(address, prefs))
+			{
+				LogIn(alice, "alice");
+				for (int i = 0; i < 40 && !inRoom(); i++)
+					alice.Run("wait 0.25");
+				Assert.True(inRoom());
+			}
+			using (var again = new HostProcess(address, prefs))
+				again.Until(Label("alice"));
+			server.Stop();
+		}
+
+		[Fact]
+		public void LogoutClearsTheSavedCredentialsAndReturnsToLogIn()
+		{
+			var server = new StandInServer();
+			var address = server.Start();
+			Accounts.Add(server, "alice");
+			var prefs = Path.GetTempFileName() + ".json";
+			using (var alice = new HostProcess(address, prefs))
+			{
+				LogIn(alice, "alice");
+				Assert.Contains("Credentials", File.ReadAllText(prefs));
+				alice.Run("click LogoutButton");
+				alice.Run("click ConfirmButton");
+				alice.Until("scene: LogIn");
+				Assert.DoesNotContain("Credentials", File.ReadAllText(prefs));
+			}
+			server.Stop();
+		}
+
+		[Fact]
+		public void EachPlayerSeesBothAndATapOpensAProfile()
+		{
+			TwoPlayers((alice, bob) => {
+				alice.Run("click SaloonManager");
+				var own = alice.Run("show");
+				Assert.Contains("UI/Profile/YellowCoins: 500", own);
+				Assert.Contains("UI/Profile/Exp/Text: 0/4", own);
+				alice.Run("click CloseButton");
+				alice.Run("drag -20");
+				alice.Run("wait 0.5");
+				alice.Run("click SaloonManager");
+				var other = alice.Run("show");
+				Assert.Contains("UI/Profile/Name: bob", other);
+				Assert.DoesNotContain("UI/Profile/Exp", other);
+			});
+		}
+
+		[Fact]
+		public void AChatLineReachesTheOtherPlayer()
+		{
+			TwoPlayers((alice, bob) => {
+				alice.Run("type ChatInput hello bob\\n");
+				bob.Until("puLabel: [FF0000]alice: hello bob[-]");
+			});
+		}
+
+		[Fact]
+		public void AChallengeTakesBothPlayersToTheBattle()
+		{
+			TwoPlayers((alice, bob) => {
+				alice.Run("drag -20");
+				alice.Run("wait 0.5");
+				alice.Run("click SaloonManager");
+				alice.Run("click ChallengeButton");
+				alice.Until("scene: BattleScene");
+				bob.Until("scene: BattleScene");
+			});
+		}
+
+		class EndsAtOnce : Operation
+		{
+			protected override IEnumerator MainRoutine()
+			{
+				FinalizeExecution(OperationState.Success);
+				yield break;
+			}
+		}
+
+		/// <summary>A reply can come before the first step of an order ends (a local server): the
+		/// operation must still end Success, not wait for ever.</summary>
+		[Fact]
+		public void AnOperationThatEndsInItsFirstStepEndsSuccess()
+		{
+			Assert.NotNull(ServerHelper.Server);
+			var operation = new EndsAtOnce();
+			operation.Start();
+			Assert.Equal(OperationState.Success, operation.OperationState);
+		}
+	}
+}
