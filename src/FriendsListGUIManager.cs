@@ -179,8 +179,6 @@ public class FriendsListGUIManager : MonoBehaviour {
 		if (lastPlayerFound != null) {
 			lastPlayerIsOnline = UserInfoExtensions.GetStatus(lastPlayerFound) != PlayerStatus.Offline;
 		}
-		
-		throw new UnityException("Not implemented");
 	}
 	
 	private FriendEntry FindFriend(string name) {
@@ -423,7 +421,7 @@ public class FriendsListGUIManager : MonoBehaviour {
 	}
 	
 	private void OnSearchDone(IAsyncOperation operation){
-		
+		waitIndicator.text = string.Empty;
 		if(operation.OperationState == OperationState.Waiting){
 			searchingStartTime = Time.timeSinceLevelLoad;
 		}
@@ -442,7 +440,6 @@ public class FriendsListGUIManager : MonoBehaviour {
 			btn.GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "FetchLastPlayerFoundInfo"));
 			var profile = new FriendEntry(i.Username) {IsSelected = true};
 			profile.FillFriendEntryGameObject(btn);
-			waitIndicator.text = string.Empty;
 		}
 	}
 	

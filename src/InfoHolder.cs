@@ -109,7 +109,7 @@ public class InfoHolder
         _playerInfo = null;
     }
     
-    public bool IsAlreadyUploading()
+    public static bool IsAlreadyUploading()
     {
         return _playerInfoUploadCallback != null;
     }

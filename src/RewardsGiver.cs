@@ -34,7 +34,6 @@ public class RewardsGiver
     private IEnumerator CheckingCoroutine()
     {
         shouldSavePlayerInfo = false;
-        playerInfo = InfoHolder.GetPlayerInfoAsCopy();
         IAsyncOperation getRewardsOp = ServerHelper.RewardServer.GetRewards();
         yield return getRewardsOp;
         // A null or non-enumerable result ends the check with nothing applied or deleted.
@@ -43,6 +42,11 @@ public class RewardsGiver
         {
             yield break;
         }
+        // The copy is taken once no upload (such as the Store's deferred one) is in flight, so the
+        // rewards are added to the latest info.
+        while (InfoHolder.IsAlreadyUploading())
+            yield return null;
+        playerInfo = InfoHolder.GetPlayerInfoAsCopy();
         foreach (Reward reward in rewards)
         {
             ProcessReward(reward);

@@ -5,16 +5,17 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The battle (J8): alice challenges bob in the Saloon, then shoots him down or he flees;
-	/// both return to the Saloon and the server holds the outcome.</summary>
+	/// <summary>The battle (J8): alice challenges bob in the Saloon, then shoots him down, or bob throws
+	/// his power-up and flees; both return to the Saloon and the server holds the outcome.</summary>
 	public class BattleTests
 	{
-		static void Battle(Action<HostProcess, HostProcess> play, Action<PlayerInfo, PlayerInfo> check)
+		static void Battle(Action<StandInServer> seed, Action<HostProcess, HostProcess> play, Action<PlayerInfo, PlayerInfo> check)
 		{
 			var server = new StandInServer();
 			var address = server.Start();
 			Accounts.Add(server, "alice");
 			Accounts.Add(server, "bob");
+			seed(server);
 			using (var alice = new HostProcess(address))
 			using (var bob = new HostProcess(address))
 			{
@@ -40,17 +41,18 @@ namespace Tests
 			server.Stop();
 		}
 
-		static void Fire(HostProcess player, string wait)
+		/// <summary>A tap at x, y (the power-up button is at 800, 120).</summary>
+		static void Tap(HostProcess player, int x, int y, string wait)
 		{
-			player.Run("mouse 100 100 down");
-			player.Run("mouse 100 100 up");
+			player.Run("mouse " + x + " " + y + " down");
+			player.Run("mouse " + x + " " + y + " up");
 			player.Run("wait " + wait);
 		}
 
 		[Fact]
 		public void ShotsLowerHealthOnBothHostsAndTheKillIsRecorded()
 		{
-			Battle((alice, bob) => {
+			Battle(server => { }, (alice, bob) => {
 				string shown;
 				bool seenOnBoth = false;
 				for (int i = 0; i < 40 && (shown = alice.Run("show")).Contains("scene: BattleScene"); i++) {
@@ -59,12 +61,12 @@ namespace Tests
 						seenOnBoth = true;
 					}
 					if (!shown.Contains("AmmoLabel: 0")) {
-						Fire(alice, "0.42");
+						Tap(alice, 100, 100, "0.42");
 						continue;
 					}
 					alice.Run("tilt -0.2");
 					for (int bullet = 0; bullet < 6; bullet++)
-						Fire(alice, "0.35");
+						Tap(alice, 100, 100, "0.35");
 					alice.Run("tilt -0.5");
 				}
 				Assert.True(seenOnBoth);
@@ -76,12 +78,28 @@ namespace Tests
 			});
 		}
 
+		/// <summary>The slipper hurts alice only, and bob's used hot item goes while his "None" power-up stays.</summary>
 		[Fact]
-		public void TheChallengedPlayerFleesAndLosesMoneyButNoExperienceIsGiven()
+		public void AThrownSlipperHitsTheEnemyAndTheChallengedPlayerFlees()
 		{
-			Battle((alice, bob) => bob.Run("click FleeButton"), (alice, bob) => {
+			Battle(server => {
+				var bob = Accounts.Profile(server, "bob");
+				bob.inventory.Equip(bob.inventory.BuyItemYellowCoins(Store.GetInstance().FindSingleStoreItem(99)), null);
+				lock (server.Sync)
+					server.State.FindByName("bob").Profile = bob.ToJsonString();
+			}, (alice, bob) => {
+				bob.Run("wait 2.5");
+				Tap(bob, 800, 120, "3");
+				alice.Until("PlayerHealthBar: 0.");
+				var shown = bob.Run("show");
+				Assert.Contains("PlayerHealthBar: 1", shown);
+				Assert.Contains("EnemyHealthBar: 0.", shown);
+				bob.Run("click FleeButton");
+			}, (alice, bob) => {
 				Assert.Equal(new[] { 1, 0, 0, 512 }, new[] { alice.wins, alice.losses, alice.experience, alice.inventory.yellowCoins });
 				Assert.Equal(new[] { 0, 1, 0, 400 }, new[] { bob.wins, bob.losses, bob.experience, bob.inventory.yellowCoins });
+				Assert.Null(bob.inventory.hotItem);
+				Assert.Equal("None", bob.inventory.GetEquippedItem(StoreItemType.PowerUp)?.Name);
 			});
 		}
 	}
