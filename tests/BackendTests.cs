@@ -88,8 +88,10 @@ namespace Tests
 				player.Run("click LogInButton");
 				InProcess.Until(() => bob.GetStatus() == PlayerStatus.Online);
 			}
-			ServerHelper.Server.MyStatus = PlayerStatus.InSaloon;
-			InProcess.Until(() => server.State.FindByName("alice").Status == "In Saloon");
+			// Only a change is sent, and the session keeps the last status set in this process.
+			var next = ServerHelper.Server.MyStatus == PlayerStatus.InSaloon ? PlayerStatus.InBattle : PlayerStatus.InSaloon;
+			ServerHelper.Server.MyStatus = next;
+			InProcess.Until(() => server.State.FindByName("alice").Status == EnumDesc<PlayerStatus>.GetDescription(next));
 		}
 
 		[Fact]

@@ -14,6 +14,10 @@ namespace Tests.Support
 	{
 		readonly Process process;
 		readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+		readonly System.Collections.Generic.Queue<string> log = new System.Collections.Generic.Queue<string>();
+
+		/// <summary>The tail of what the game logged (its standard error).</summary>
+		public string Log { get { lock (log) return string.Join("\n", log); } }
 
 		static HostProcess()
 		{
@@ -34,7 +38,7 @@ namespace Tests.Support
 			info.EnvironmentVariables["PLAYERPREFS_FILE"] = prefsFile ?? Path.GetTempFileName() + ".json";
 			process = Process.Start(info);
 			process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-			process.ErrorDataReceived += (s, e) => { };
+			process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (log) { log.Enqueue(e.Data); if (log.Count > 40) log.Dequeue(); } };
 			process.BeginOutputReadLine();
 			process.BeginErrorReadLine();
 			Run("frames 1");
@@ -83,7 +87,7 @@ namespace Tests.Support
 			for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(seconds); Run("wait 0.25"))
 				if ((shown = Run("show")).Contains(text))
 					return shown;
-			throw new Xunit.Sdk.XunitException("\"" + text + "\" never showed; last:\n" + shown);
+			throw new Xunit.Sdk.XunitException("\"" + text + "\" never showed; last:\n" + shown + "\nlog:\n" + Log);
 		}
 
 		public void Dispose()
