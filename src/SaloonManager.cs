@@ -96,14 +96,14 @@ public class SaloonManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Publishes busy through a Photon custom property and stops receiving group 1 while busy. When
-	/// connected, the local entry must already be in players.
+	/// Publishes busy through a Photon custom property and stops receiving group 1 while busy, once
+	/// the players (local entry first) are built: a first log-in leaves for the Tutorial before that.
 	/// </summary>
 	public void SetMyPlayerBusy(bool isBusy)
 	{
 		ServerHelper.Server.MyStatus = isBusy ? PlayerStatus.InBattle : PlayerStatus.InSaloon;
 
-		if(PhotonNetwork.connected)
+		if(PhotonNetwork.connected && players.Count > 0)
 		{
 			GetSaloonPlayer(PhotonNetwork.player).SetBusy(isBusy);
 			SetPhotonViewGroup(1, !isBusy);

@@ -87,7 +87,11 @@ namespace Tutorial
                 // GenerateNextStage returns -1 once the stages run out.
                 if(currentStage == -1)
                 {
-                    // tutorial is over
+                    // tutorial is over: the first-log-in flag is cleared before the Saloon reads it
+                    var firstLogIn = ServerHelper.Server.SetFirstLogIn(false);
+                    firstLogIn.Start();
+                    while (firstLogIn.OperationState == BackendService.OperationState.Waiting)
+                        yield return null;
                     ExitFromTutorial();
                     yield break;
                 }
