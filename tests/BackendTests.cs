@@ -24,20 +24,14 @@ namespace Tests
 			server.Stop();
 		}
 
-		void LogIn(string login, string password)
-		{
-			ServerHelper.Server.LogIn(new Credentials(login, password));
-			InProcess.Until(() => ServerHelper.Server.SessionStatus != SessionStatus.LoggingIn);
-		}
-
 		[Fact]
 		public void LogInTakesTheRightPasswordOnlyAndLogOutEndsTheSession()
 		{
-			LogIn("alice@example.com", "wrong");
+			InProcess.LogIn(new Credentials("alice@example.com", "wrong"));
 			Assert.Equal(SessionStatus.NotLoggedIn, ServerHelper.Server.SessionStatus);
 			Assert.Equal("Wrong e-mail, user name or password.", ServerHelper.Server.LogInException.Message);
 
-			LogIn("alice@example.com", "secretalice");
+			InProcess.LogIn(new Credentials("alice@example.com", "secretalice"));
 			Assert.Equal(SessionStatus.LoggedIn, ServerHelper.Server.SessionStatus);
 			Assert.Equal("alice", (string)ServerHelper.Server.CurrentUserInfo.Username);
 			Assert.Equal(500, ServerHelper.Server.CurrentUserInfo.PlayerInfo.inventory.yellowCoins);
@@ -50,7 +44,7 @@ namespace Tests
 		[Fact]
 		public void ADroppedSocketReconnectsAndAuthenticatesAgain()
 		{
-			LogIn("alice", "secretalice");
+			InProcess.LogIn(new Credentials("alice", "secretalice"));
 			var first = server.Sessions.Single();
 			first.Close();
 			InProcess.Until(() => server.Sessions.Any(s => s != first && s.User != null), 30);
@@ -60,7 +54,7 @@ namespace Tests
 		[Fact]
 		public void AnUploadedProfileComesBackWhenTheUserIsLookedUp()
 		{
-			LogIn("alice", "secretalice");
+			InProcess.LogIn(new Credentials("alice", "secretalice"));
 			var info = ServerHelper.Server.CurrentUserInfo.PlayerInfo;
 			info.inventory.yellowCoins = 1000;
 			info.inventory.Equip(info.inventory.BuyItemYellowCoins(Store.GetInstance().FindSingleStoreItemByGuiName("Big Muzzle")), null);
@@ -78,7 +72,7 @@ namespace Tests
 		public void AStatusChangeReachesASubscriber()
 		{
 			Accounts.Add(server, "bob");
-			LogIn("alice", "secretalice");
+			InProcess.LogIn(new Credentials("alice", "secretalice"));
 			var bob = new UserInfo { Username = "bob" };
 			InProcess.Until(() => bob.GetStatus() == PlayerStatus.Offline);
 			using (var player = new HostProcess(server.Address))
@@ -106,7 +100,7 @@ namespace Tests
 			var png = (byte[])InProcess.Run(ServerHelper.Server.TakeScreenshot()).ReturnValue;
 			Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
 
-			LogIn("carol", "pw");
+			InProcess.LogIn(new Credentials("carol", "pw"));
 			Assert.True(ServerHelper.Server.CurrentUserInfo.FirstLogIn);
 			InProcess.Run(ServerHelper.Server.SetFirstLogIn(false));
 			Assert.False(server.State.FindByName("carol").FirstLogIn);

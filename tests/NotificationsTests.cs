@@ -43,12 +43,6 @@ namespace Tests
 			return UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().FirstOrDefault(l => text(l.text))?.gameObject;
 		}
 
-		static void LogIn()
-		{
-			ServerHelper.Server.LogIn(new Credentials("erin", "secreterin"));
-			InProcess.Until(() => ServerHelper.Server.SessionStatus == SessionStatus.LoggedIn);
-		}
-
 		/// <summary>A Facebook-like request: clicked, the page is liked in the browser out of the app and
 		/// the like's reward is paid (this process plays; the Saloon needs a linked Facebook account).</summary>
 		[Fact]
@@ -59,11 +53,11 @@ namespace Tests
 			var user = Accounts.Add(server, "erin");
 			try
 			{
-				LogIn();
+				InProcess.LogIn(new Credentials("erin", "secreterin"));
 				var signIn = InProcess.Run(ServerHelper.Server.GetSocialAccount(SocialService.Facebook));
 				InProcess.Run(ServerHelper.Server.LinkCurrentUserToSocialAccount((ISocialAccount)signIn.ReturnValue));
 				ServerHelper.Server.LogOut();
-				LogIn();
+				InProcess.LogIn(new Credentials("erin", "secreterin"));
 				InfoHolder.ClearPlayerInfo();
 				InfoHolder.SetInitialPlayerInfo(ServerHelper.Server.CurrentUserInfo.PlayerInfo);
 				Host.Scenes.Install();

@@ -16,14 +16,6 @@ namespace Tests
 	{
 		static string Label(string name) { return "NameLabel: " + name + "\\nLvl.1"; }
 
-		static void LogIn(HostProcess player, string name)
-		{
-			player.Run("type EmailInput " + name + "@example.com");
-			player.Run("type PasswordInput secret" + name);
-			player.Run("click LogInButton");
-			player.Until(Label(name));
-		}
-
 		/// <summary>alice and bob in the Saloon, each seeing the other, bodies laid out.</summary>
 		static void TwoPlayers(Action<HostProcess, HostProcess> play)
 		{
@@ -34,8 +26,8 @@ namespace Tests
 			using (var alice = new HostProcess(address))
 			using (var bob = new HostProcess(address))
 			{
-				LogIn(alice, "alice");
-				LogIn(bob, "bob");
+				alice.LogIn("alice");
+				bob.LogIn("bob");
 				alice.Until(Label("bob"));
 				bob.Until(Label("alice"));
 				alice.Run("wait 1.5");
@@ -54,7 +46,7 @@ namespace Tests
 			Func<bool> inRoom = () => server.State.Area<PhotonRelay>().Rooms.Values.Any(a => a.Contains("alice"));
 			using (var alice = new HostProcess(address, prefs))
 			{
-				LogIn(alice, "alice");
+				alice.LogIn("alice");
 				for (int i = 0; i < 40 && !inRoom(); i++)
 					alice.Run("wait 0.25");
 				Assert.True(inRoom());
@@ -73,7 +65,7 @@ namespace Tests
 			var prefs = Path.GetTempFileName() + ".json";
 			using (var alice = new HostProcess(address, prefs))
 			{
-				LogIn(alice, "alice");
+				alice.LogIn("alice");
 				Assert.Contains("Credentials", File.ReadAllText(prefs));
 				alice.Run("click LogoutButton");
 				alice.Run("click ConfirmButton");

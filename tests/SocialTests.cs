@@ -43,10 +43,9 @@ namespace Tests
 			return (ISocialAccount)signIn.ReturnValue;
 		}
 
-		void LogIn(Credentials credentials)
+		static void LogIn(Credentials credentials)
 		{
-			ServerHelper.Server.LogIn(credentials);
-			InProcess.Until(() => ServerHelper.Server.SessionStatus != SessionStatus.LoggingIn);
+			InProcess.LogIn(credentials);
 			Assert.Equal(SessionStatus.LoggedIn, ServerHelper.Server.SessionStatus);
 		}
 

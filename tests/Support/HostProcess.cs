@@ -19,12 +19,6 @@ namespace Tests.Support
 		/// <summary>The tail of what the game logged (its standard error).</summary>
 		public string Log { get { lock (log) return string.Join("\n", log); } }
 
-		static HostProcess()
-		{
-			// Each host's output readers hold pool threads; the in-process servers need free ones.
-			System.Threading.ThreadPool.SetMinThreads(64, 64);
-		}
-
 		public HostProcess(string backendAddress, string prefsFile = null)
 		{
 			var info = new ProcessStartInfo("mono", Path.Combine(Root, "host", "bin", "Host.exe")) {
@@ -37,11 +31,16 @@ namespace Tests.Support
 			info.EnvironmentVariables["BACKEND_ADDRESS"] = backendAddress;
 			info.EnvironmentVariables["PLAYERPREFS_FILE"] = prefsFile ?? Path.GetTempFileName() + ".json";
 			process = Process.Start(info);
-			process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-			process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (log) { log.Enqueue(e.Data); if (log.Count > 40) log.Dequeue(); } };
-			process.BeginOutputReadLine();
-			process.BeginErrorReadLine();
+			// The host's output is read on threads of its own: blocking reads on pool threads starve
+			// the in-process servers, whose socket callbacks run on the pool.
+			Read(process.StandardOutput, line => lines.Add(line));
+			Read(process.StandardError, line => { lock (log) { log.Enqueue(line); if (log.Count > 40) log.Dequeue(); } });
 			Run("frames 1");
+		}
+
+		static void Read(StreamReader reader, Action<string> take)
+		{
+			new System.Threading.Thread(() => { for (string line; (line = reader.ReadLine()) != null; ) take(line); }) { IsBackground = true }.Start();
 		}
 
 		public static string Root

@@ -26,6 +26,13 @@ namespace Tests.Support
 			}
 		}
 
+		/// <summary>Logs in through the game's Server and runs frames until the log-in ends either way.</summary>
+		public static void LogIn(Credentials credentials)
+		{
+			ServerHelper.Server.LogIn(credentials);
+			Until(() => ServerHelper.Server.SessionStatus != SessionStatus.LoggingIn);
+		}
+
 		/// <summary>Starts the operation as its callers do and runs frames until it ends.</summary>
 		public static IAsyncOperation Run(IAsyncOperation operation)
 		{
