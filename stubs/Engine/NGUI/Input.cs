@@ -221,16 +221,7 @@ public class UIButton : MonoBehaviour
 	{
 		if (!isEnabled)
 			return;
-		var previous = current;
-		current = this;
-		try
-		{
-			EventDelegate.Execute(onClick);
-		}
-		finally
-		{
-			current = previous;
-		}
+		EventDelegate.Execute(onClick, ref current, this);
 	}
 }
 
@@ -419,16 +410,7 @@ public class UIToggle : MonoBehaviour
 						other.startsActive = false;
 				}
 		mIsActive = state;
-		var previous = current;
-		current = this;
-		try
-		{
-			EventDelegate.Execute(onChange);
-		}
-		finally
-		{
-			current = previous;
-		}
+		EventDelegate.Execute(onChange, ref current, this);
 	}
 }
 
@@ -477,16 +459,7 @@ public class UISlider : MonoBehaviour
 			mValue = Mathf.Clamp(value, 0, 1);
 			if (Snap(mValue) == before)
 				return;
-			var previous = current;
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = previous;
-			}
+			EventDelegate.Execute(onChange, ref current, this);
 		}
 	}
 
@@ -515,16 +488,7 @@ public class UIPopupList : MonoBehaviour
 			if (mSelectedItem == value)
 				return;
 			mSelectedItem = value;
-			var previous = current;
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = previous;
-			}
+			EventDelegate.Execute(onChange, ref current, this);
 		}
 	}
 

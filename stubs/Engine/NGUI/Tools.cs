@@ -109,6 +109,22 @@ public class EventDelegate
 		}
 	}
 
+	/// <summary>Executes the list with `current` (a widget's static UIButton.current, UIToggle.current...)
+	/// set to the sender, as NGUI's widgets do, and restored afterwards.</summary>
+	public static void Execute<T>(List<EventDelegate> list, ref T current, T sender)
+	{
+		var previous = current;
+		current = sender;
+		try
+		{
+			Execute(list);
+		}
+		finally
+		{
+			current = previous;
+		}
+	}
+
 	/// <summary>Adds the callback unless the list already holds it; returns its delegate.</summary>
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot = false)
 	{

@@ -56,10 +56,7 @@ public abstract class UITweener : MonoBehaviour
 		factor = Mathf.Clamp(factor, 0, 1);
 		Sample(factor, true);
 		enabled = false;
-		var previous = current;
-		current = this;
-		EventDelegate.Execute(onFinished);
-		current = previous;
+		EventDelegate.Execute(onFinished, ref current, this);
 	}
 
 	/// <summary>Applies the value at the given point of the tween (linear).</summary>
