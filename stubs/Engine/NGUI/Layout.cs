@@ -4,19 +4,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour
+/// <summary>What grids and tables share: Reposition places the children (active ones only when
+/// hideInactive, by name when sorted); before the layout starts it is left to Start.</summary>
+public abstract class NGUILayout : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	/// <summary>Cells in a line before the next line starts (0 = one line).</summary>
-	public int maxPerLine;
-	public float cellWidth = 200;
-	public float cellHeight = 200;
 	/// <summary>Order the children by name (else in child order).</summary>
 	public bool sorted;
 	public bool hideInactive = true;
-	/// <summary>Set it to have the grid reposition in its next Update.</summary>
+	/// <summary>Set it to have the layout reposition in its next Update (a table: LateUpdate).</summary>
 	public bool repositionNow;
 	bool mStarted;
 
@@ -26,7 +21,7 @@ public class UIGrid : MonoBehaviour
 		Reposition();
 	}
 
-	void Update()
+	protected void RepositionIfAsked()
 	{
 		if (repositionNow)
 		{
@@ -35,8 +30,6 @@ public class UIGrid : MonoBehaviour
 		}
 	}
 
-	/// <summary>Puts the children in cells from the grid's origin: along x (Horizontal) or down y
-	/// (Vertical), keeping each child's z. Before the grid starts it is left to Start.</summary>
 	public void Reposition()
 	{
 		if (!mStarted)
@@ -44,8 +37,42 @@ public class UIGrid : MonoBehaviour
 			repositionNow = true;
 			return;
 		}
+		var children = new List<Transform>();
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			var child = transform.GetChild(i);
+			if (!hideInactive || child.gameObject.activeInHierarchy)
+				children.Add(child);
+		}
+		if (sorted)
+			children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		Place(children);
+	}
+
+	protected abstract void Place(List<Transform> children);
+}
+
+public class UIGrid : NGUILayout
+{
+	public enum Arrangement { Horizontal, Vertical }
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	/// <summary>Cells in a line before the next line starts (0 = one line).</summary>
+	public int maxPerLine;
+	public float cellWidth = 200;
+	public float cellHeight = 200;
+
+	void Update()
+	{
+		RepositionIfAsked();
+	}
+
+	/// <summary>Puts the children in cells from the grid's origin: along x (Horizontal) or down y
+	/// (Vertical), keeping each child's z.</summary>
+	protected override void Place(List<Transform> children)
+	{
 		int x = 0, y = 0;
-		foreach (var t in NGUILayout.Children(transform, sorted, hideInactive))
+		foreach (var t in children)
 		{
 			float z = t.localPosition.z;
 			t.localPosition = arrangement == Arrangement.Horizontal
@@ -59,7 +86,7 @@ public class UIGrid : MonoBehaviour
 	}
 }
 
-public class UITable : MonoBehaviour
+public class UITable : NGUILayout
 {
 	public enum Direction { Down, Up }
 
@@ -67,36 +94,16 @@ public class UITable : MonoBehaviour
 	public int columns;
 	public Direction direction = Direction.Down;
 	public Vector2 padding;
-	public bool sorted;
-	public bool hideInactive = true;
-	public bool repositionNow;
-	bool mStarted;
-
-	void Start()
-	{
-		mStarted = true;
-		Reposition();
-	}
 
 	void LateUpdate()
 	{
-		if (repositionNow)
-		{
-			repositionNow = false;
-			Reposition();
-		}
+		RepositionIfAsked();
 	}
 
 	/// <summary>Puts the children in rows and columns sized to fit their widgets (the widest and tallest
 	/// widget on or below each child), with padding around each cell.</summary>
-	public void Reposition()
+	protected override void Place(List<Transform> children)
 	{
-		if (!mStarted)
-		{
-			repositionNow = true;
-			return;
-		}
-		var children = NGUILayout.Children(transform, sorted, hideInactive);
 		int perRow = columns > 0 ? columns : Mathf.Max(children.Count, 1);
 		var widths = new float[perRow];
 		var heights = new float[(children.Count + perRow - 1) / perRow];
@@ -119,24 +126,6 @@ public class UITable : MonoBehaviour
 			}
 			top += heights[row] + padding.y * 2;
 		}
-	}
-}
-
-static class NGUILayout
-{
-	/// <summary>The children to lay out: active ones only when hideInactive, by name when sorted.</summary>
-	public static List<Transform> Children(Transform parent, bool sorted, bool hideInactive)
-	{
-		var children = new List<Transform>();
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			var child = parent.GetChild(i);
-			if (!hideInactive || child.gameObject.activeInHierarchy)
-				children.Add(child);
-		}
-		if (sorted)
-			children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		return children;
 	}
 }
 
