@@ -4,8 +4,6 @@
 // Facebook/GetFriends.php and the friends' pictures (Facebook/Picture.php, a PNG of one colour). The
 // stand-in's Facebook accounts are all friends of each other.
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -66,42 +64,8 @@ namespace Servers
 		static byte[] Picture(long id)
 		{
 			const int size = 50;
-			var rows = new MemoryStream();
-			for (int y = 0; y < size; y++)
-			{
-				rows.WriteByte(0);
-				for (int x = 0; x < size; x++)
-					rows.Write(new[] { (byte)(id * 40), (byte)(id * 90), (byte)(id * 150) }, 0, 3);
-			}
-			var zlib = new MemoryStream();
-			zlib.Write(new byte[] { 0x78, 0x9C }, 0, 2);
-			using (var deflate = new DeflateStream(zlib, CompressionMode.Compress, true))
-				rows.WriteTo(deflate);
-			uint a = 1, b = 0;
-			foreach (var d in rows.ToArray()) { a = (a + d) % 65521; b = (b + a) % 65521; }
-			Int(zlib, b << 16 | a);
-			var png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			Chunk(png, "IHDR", new byte[] { 0, 0, 0, size, 0, 0, 0, size, 8, 2, 0, 0, 0 });
-			Chunk(png, "IDAT", zlib.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void Int(Stream s, uint value) { s.Write(new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }, 0, 4); }
-
-		static void Chunk(Stream s, string type, byte[] data)
-		{
-			Int(s, (uint)data.Length);
-			var body = type.Select(c => (byte)c).Concat(data).ToArray();
-			s.Write(body, 0, body.Length);
-			uint crc = 0xFFFFFFFF;
-			foreach (var d in body)
-			{
-				crc ^= d;
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			Int(s, ~crc);
+			var colour = new[] { (byte)(id * 40), (byte)(id * 90), (byte)(id * 150) };
+			return Png.Encode(size, size, y => Enumerable.Repeat(colour, size).SelectMany(c => c).ToArray());
 		}
 	}
 }

@@ -1,8 +1,6 @@
 // Stand-in for Unity's asset types (Unity is not available here): blank placeholders for missing
 // art, and a Texture2D that keeps its pixels and encodes them as a real PNG.
 using System;
-using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -48,71 +46,21 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG()
 		{
-			var raw = new MemoryStream();
-			for (int y = height - 1; y >= 0; y--)
+			return Png.Encode(width, height, y =>
 			{
-				raw.WriteByte(0);
+				var row = new byte[width * 3];
 				for (int x = 0; x < width; x++)
 				{
-					var c = pixels[y * width + x];
-					raw.WriteByte(Channel(c.r));
-					raw.WriteByte(Channel(c.g));
-					raw.WriteByte(Channel(c.b));
+					var c = pixels[(height - 1 - y) * width + x];
+					row[x * 3] = Channel(c.r);
+					row[x * 3 + 1] = Channel(c.g);
+					row[x * 3 + 2] = Channel(c.b);
 				}
-			}
-			var png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			var header = new MemoryStream();
-			WriteInt(header, width);
-			WriteInt(header, height);
-			header.Write(new byte[] { 8, 2, 0, 0, 0 }, 0, 5);
-			Chunk(png, "IHDR", header.ToArray());
-			Chunk(png, "IDAT", Zlib(raw.ToArray()));
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
+				return row;
+			});
 		}
 
 		static byte Channel(float value) { return (byte)Math.Round(Mathf.Clamp(value, 0, 1) * 255); }
-
-		static void WriteInt(Stream s, int value)
-		{
-			s.Write(new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }, 0, 4);
-		}
-
-		static void Chunk(Stream s, string type, byte[] data)
-		{
-			WriteInt(s, data.Length);
-			var body = new byte[4 + data.Length];
-			for (int i = 0; i < 4; i++)
-				body[i] = (byte)type[i];
-			Buffer.BlockCopy(data, 0, body, 4, data.Length);
-			s.Write(body, 0, body.Length);
-			uint crc = 0xFFFFFFFF;
-			foreach (var b in body)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++)
-					crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			WriteInt(s, (int)~crc);
-		}
-
-		static byte[] Zlib(byte[] data)
-		{
-			var output = new MemoryStream();
-			output.WriteByte(0x78);
-			output.WriteByte(0x9C);
-			using (var deflate = new DeflateStream(output, CompressionMode.Compress, true))
-				deflate.Write(data, 0, data.Length);
-			uint a = 1, b = 0;
-			foreach (var d in data)
-			{
-				a = (a + d) % 65521;
-				b = (b + a) % 65521;
-			}
-			WriteInt(output, (int)(b << 16 | a));
-			return output.ToArray();
-		}
 	}
 
 	public class AudioClip : Object
