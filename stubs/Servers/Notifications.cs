@@ -105,7 +105,7 @@ namespace Servers
 
 		static void AskForFacebook(OrderCall call)
 		{
-			var facebook = call.State.Area<SocialState>().Accounts.FirstOrDefault(a => a.User == call.User && a.Platform == "Facebook");
+			var facebook = call.State.Area<SocialState>().Linked(call.User, "Facebook");
 			if (facebook == null) return;
 			var mine = Of(call.State, call.User);
 			if (!facebook.Fan && !mine.Any(n => n.Type == "fbL"))

@@ -63,7 +63,7 @@ namespace Servers
 				if (streak > 1) earn("cl", streak);
 				else if (days.Count > 1) earn("ncl", (int)(days[0] - days[1]).TotalDays - 1);
 			}
-			var facebook = state.Area<SocialState>().Accounts.FirstOrDefault(a => a.User == user && a.Platform == "Facebook");
+			var facebook = state.Area<SocialState>().Linked(user, "Facebook");
 			if (facebook != null && facebook.Fan && !rewards.Liked)
 			{
 				rewards.Liked = true;

@@ -31,6 +31,12 @@ namespace Servers
 		public List<SocialAccountRecord> Accounts = new List<SocialAccountRecord>();
 		/// <summary>PID -> (PIDSecret, the account signed in with it or null).</summary>
 		public Dictionary<string, Tuple<string, SocialAccountRecord>> Pids = new Dictionary<string, Tuple<string, SocialAccountRecord>>();
+
+		/// <summary>The user's linked account on that site, or null.</summary>
+		public SocialAccountRecord Linked(UserRecord user, string platform)
+		{
+			return Accounts.FirstOrDefault(a => a.User == user && a.Platform == platform);
+		}
 	}
 
 	public class Social : IStandInModule
@@ -166,7 +172,7 @@ namespace Servers
 			{
 				user = Authenticated(call);
 				if (user == null) return HttpReply.Fail(Users.WrongCredentials);
-				if (state.Area<SocialState>().Accounts.Any(a => a.User == user && a.Platform == account.Platform))
+				if (state.Area<SocialState>().Linked(user, account.Platform) != null)
 					return HttpReply.Fail("This user already has a linked " + account.Platform + " account.");
 			}
 			account.User = user;

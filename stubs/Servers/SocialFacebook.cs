@@ -38,7 +38,7 @@ namespace Servers
 			{
 				var user = Social.Authenticated(call);
 				if (user == null) return HttpReply.Fail(Users.WrongCredentials);
-				var account = call.State.Area<SocialState>().Accounts.FirstOrDefault(a => a.User == user && a.Platform == "Facebook");
+				var account = call.State.Area<SocialState>().Linked(user, "Facebook");
 				if (account == null) return HttpReply.Fail("No Facebook account is linked to this user.");
 				var data = new JArray(Friends(call, account).Select(f => new JObject { ["id"] = f.Id.ToString(), ["name"] = f.Name, ["picture"] = PictureUrl + f.Id }));
 				return HttpReply.Success(new JObject { ["data"] = data });
