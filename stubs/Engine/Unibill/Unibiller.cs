@@ -86,7 +86,7 @@ public static class Unibiller
 	{
 		if (GetCurrencyBalance(currencyId) < amount)
 			return false;
-		PlayerPrefs.SetInt("unibill.balance." + currencyId, (int)(GetCurrencyBalance(currencyId) - amount));
+		CreditBalance(currencyId, -amount);
 		return true;
 	}
 }
