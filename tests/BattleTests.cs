@@ -19,13 +19,8 @@ namespace Tests
 			using (var alice = new HostProcess(address))
 			using (var bob = new HostProcess(address))
 			{
-				foreach (var name in new[] { "alice", "bob" }) {
-					var player = name == "alice" ? alice : bob;
-					player.Run("type EmailInput " + name + "@example.com");
-					player.Run("type PasswordInput secret" + name);
-					player.Run("click LogInButton");
-					player.Until("NameLabel: " + name);
-				}
+				alice.LogIn("alice");
+				bob.LogIn("bob");
 				alice.Until("NameLabel: bob");
 				alice.Run("wait 1.5");
 				alice.Run("drag -20");

@@ -58,11 +58,7 @@ namespace Tests
 				InProcess.Run(ServerHelper.Server.LinkCurrentUserToSocialAccount((ISocialAccount)signIn.ReturnValue));
 				ServerHelper.Server.LogOut();
 				InProcess.LogIn(new Credentials("erin", "secreterin"));
-				InfoHolder.ClearPlayerInfo();
-				InfoHolder.SetInitialPlayerInfo(ServerHelper.Server.CurrentUserInfo.PlayerInfo);
-				Host.Scenes.Install();
-				PhotonSingleton<CloudConnect>.Instance.Connect();
-				EnginePlayer.LoadScene("Saloon");
+				InProcess.LoadScene("Saloon", online: true);
 				GameObject row = null;
 				InProcess.Until(() => (row = Label(t => t.StartsWith("Like our facebook page"))) != null);
 				UICamera.Click(row);

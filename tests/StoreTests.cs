@@ -17,10 +17,7 @@ namespace Tests
 			info.inventory.yellowCoins = yellowCoins;
 			user.Profile = info.ToJsonString();
 			var player = new HostProcess(server.Address);
-			player.Run("type EmailInput " + name);
-			player.Run("type PasswordInput secret" + name);
-			player.Run("click LogInButton");
-			player.Until("scene: Saloon");
+			player.LogIn(name);
 			player.Run("scene Store");
 			return player;
 		}
@@ -82,15 +79,9 @@ namespace Tests
 		{
 			var server = new StandInServer();
 			InProcess.PointAt(server.Start());
-			// A file that does not exist yet: PlayerPrefs reads an empty one as null.
-			System.Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", System.IO.Path.GetTempFileName() + ".json");
 			Accounts.Add(server, "carol");
-			ServerHelper.Server.LogIn(new Credentials("carol", "secretcarol"));
-			InProcess.Until(() => ServerHelper.Server.SessionStatus == SessionStatus.LoggedIn);
-			InfoHolder.ClearPlayerInfo();
-			InfoHolder.SetInitialPlayerInfo(ServerHelper.Server.CurrentUserInfo.PlayerInfo);
-			Host.Scenes.Install();
-			EnginePlayer.LoadScene("StoreIap");
+			InProcess.LogIn(new Credentials("carol", "secretcarol"));
+			InProcess.LoadScene("StoreIap");
 			Unibiller.PaidInTests = true;
 			try
 			{

@@ -33,6 +33,18 @@ namespace Tests.Support
 			Until(() => ServerHelper.Server.SessionStatus != SessionStatus.LoggingIn);
 		}
 
+		/// <summary>What the LogIn scene does once logged in, here: the player's info to InfoHolder, Photon
+		/// connected when online; then the scene loads from the host's layouts.</summary>
+		public static void LoadScene(string name, bool online = false)
+		{
+			InfoHolder.ClearPlayerInfo();
+			InfoHolder.SetInitialPlayerInfo(ServerHelper.Server.CurrentUserInfo.PlayerInfo);
+			Host.Scenes.Install();
+			if (online)
+				PhotonSingleton<CloudConnect>.Instance.Connect();
+			EnginePlayer.LoadScene(name);
+		}
+
 		/// <summary>Starts the operation as its callers do and runs frames until it ends.</summary>
 		public static IAsyncOperation Run(IAsyncOperation operation)
 		{
