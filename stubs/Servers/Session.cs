@@ -13,9 +13,6 @@ namespace Servers
 	/// <summary>One order as a handler sees it.</summary>
 	public class OrderCall
 	{
-		/// <summary>Return this from a handler to send no reply.</summary>
-		public static readonly object NoReply = new object();
-
 		public StandInServer Server { get; internal set; }
 		public Session Session { get; internal set; }
 		public string Service { get; internal set; }
@@ -119,8 +116,7 @@ namespace Servers
 					result = Codes.InvalidData;
 				}
 			}
-			if (result != OrderCall.NoReply)
-				session.Send(Session.OrderJson(call.Service, call.Command, call.Id, result));
+			session.Send(Session.OrderJson(call.Service, call.Command, call.Id, result));
 		}
 
 		protected override void OnClose(CloseEventArgs e)

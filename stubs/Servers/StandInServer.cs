@@ -37,8 +37,8 @@ namespace Servers
 		public string Address { get; private set; }
 		public int Port { get; private set; }
 
-		/// <summary>Raised (under Sync) when an order socket opens / closes; the session still lists its user on close.</summary>
-		public event Action<Session> SessionOpened, SessionClosed;
+		/// <summary>Raised (under Sync) when an order socket closes; the session still lists its user.</summary>
+		public event Action<Session> SessionClosed;
 
 		/// <param name="state">null: a new state, seeded from the JSON file named by BACKEND_SEED when set.</param>
 		public StandInServer(BackendState state = null)
@@ -115,7 +115,7 @@ namespace Servers
 
 		internal void Opened(Session session)
 		{
-			lock (Sync) { sessions.Add(session); SessionOpened?.Invoke(session); }
+			lock (Sync) sessions.Add(session);
 		}
 
 		internal void Closed(Session session)

@@ -107,27 +107,12 @@ namespace Servers
 			return json;
 		}
 
-		/// <summary>d = fm&lt;user name, subscribe&gt; as {"k": name, "v": bool}; also read: any string/bool
-		/// members, [name, bool] or a bare name. Answers that user's status text, or "NF".</summary>
+		/// <summary>d = fm&lt;user name, subscribe&gt;: {un, sub}. Answers that user's status text, or "NF".</summary>
 		static object Subscribe(OrderCall call)
 		{
-			string name = null;
-			bool subscribe = true;
-			var d = call.Data;
-			if (d is JObject o)
-			{
-				var nameToken = o["k"] ?? o.Properties().Select(p => p.Value).FirstOrDefault(v => v.Type == JTokenType.String);
-				var flagToken = o["v"] ?? o.Properties().Select(p => p.Value).FirstOrDefault(v => v.Type == JTokenType.Boolean);
-				name = (string)nameToken;
-				if (flagToken != null && flagToken.Type == JTokenType.Boolean) subscribe = (bool)flagToken;
-			}
-			else if (d is JArray a && a.Count > 0)
-			{
-				name = (string)a[0];
-				if (a.Count > 1 && a[1].Type == JTokenType.Boolean) subscribe = (bool)a[1];
-			}
-			else if (d.Type == JTokenType.String)
-				name = (string)d;
+			var d = call.Data as JObject;
+			var name = (string)d?["un"];
+			var subscribe = (bool?)d?["sub"] ?? true;
 			if (name == null) return Codes.InvalidData;
 			var user = call.State.FindByName(name);
 			if (user == null) return Codes.NotFound;

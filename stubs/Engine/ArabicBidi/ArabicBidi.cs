@@ -1,4 +1,4 @@
-// Stand-in for the ArabicBidi text plug-in (not available here, and no served package provides it):
+// Stand-in for the ArabicBidi text plug-in:
 // convertLine turns a line from logical into display order for a renderer without bidi support. Each
 // run of right-to-left letters (Hebrew, Arabic, with the spaces between them) is reversed; the rest
 // stays as written. Letters are not reshaped.

@@ -232,22 +232,6 @@ public static class NGUITools
 		if (go != null)
 			go.SetActive(state);
 	}
-
-	/// <summary>A new child object (or a copy of the prefab) under the parent, on its layer, at the
-	/// parent's origin with unit scale.</summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab = null)
-	{
-		var child = prefab == null ? new GameObject() : (GameObject)Object.Instantiate(prefab);
-		if (parent != null)
-		{
-			child.transform.SetParent(parent.transform, false);
-			child.layer = parent.layer;
-		}
-		child.transform.localPosition = Vector3.zero;
-		child.transform.localRotation = Quaternion.identity;
-		child.transform.localScale = Vector3.one;
-		return child;
-	}
 }
 
 /// <summary>NGUI's on-screen debug text: here it goes to the log.</summary>

@@ -23,13 +23,6 @@ public abstract class UITweener : MonoBehaviour
 
 	float amountPerDelta { get { return duration > 0 ? 1 / duration : 1000; } }
 
-	/// <summary>How far along the tween is, 0 (from) to 1 (to).</summary>
-	public float tweenFactor
-	{
-		get { return factor; }
-		set { factor = Mathf.Clamp(value, 0, 1); }
-	}
-
 	void Update()
 	{
 		if (!started)
@@ -82,13 +75,6 @@ public abstract class UITweener : MonoBehaviour
 	{
 		forward = factor <= 0;
 		enabled = true;
-	}
-
-	/// <summary>Goes back to the start of the current direction (without applying the value).</summary>
-	public void ResetToBeginning()
-	{
-		started = false;
-		factor = forward ? 0 : 1;
 	}
 
 	/// <summary>Adds the tween to the object (or reuses it) and starts it afresh from the current value.</summary>

@@ -76,13 +76,6 @@ public class UISprite : UIWidget
 
 public class UITexture : UIWidget
 {
-	[SerializeField] Texture mTexture;
-
-	public Texture mainTexture
-	{
-		get { return mTexture; }
-		set { mTexture = value; }
-	}
 }
 
 /// <summary>Draws the widgets below it; here it only marks the panel's object.</summary>

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - levelStart; } }
-		public static float realtimeSinceStartup { get { return (float)(DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime).TotalSeconds; } }
 
 		internal static void Advance()
 		{
@@ -105,7 +104,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
 		public static void DeleteKey(string key)
 		{
@@ -122,7 +120,6 @@ namespace UnityEngine
 		public static Action<string> Browser = WebBrowser.Open;
 
 		public static string loadedLevelName { get { return EnginePlayer.LoadedLevelName; } }
-		public static int loadedLevel { get { return Array.IndexOf(EnginePlayer.SceneNames, EnginePlayer.LoadedLevelName); } }
 		public static string dataPath { get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'); } }
 
 		public static void LoadLevel(string name) { EnginePlayer.RequestLoad(name); }

@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material;
 	}
 
 	public class AudioSource : Behaviour

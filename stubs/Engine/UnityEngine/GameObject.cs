@@ -150,8 +150,6 @@ namespace UnityEngine
 
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return EnginePlayer.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();

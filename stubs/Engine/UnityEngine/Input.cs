@@ -38,11 +38,8 @@ namespace UnityEngine
 
 		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
 
 		/// <summary>The keyboard axes, unsmoothed: "Horizontal" is right/D less left/A, "Vertical" up/W less down/S.</summary>
 		public static float GetAxis(string axisName)

@@ -127,7 +127,6 @@ namespace UnityEngine
 		public float height = 2;
 		internal override float Radius { get { return radius; } }
 		internal override float HalfSegment { get { return Math.Max(0, height / 2 - radius); } }
-		public bool isGrounded { get { return true; } }
 
 		public void Move(Vector3 motion) { transform.position += motion; }
 	}

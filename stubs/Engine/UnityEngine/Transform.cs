@@ -67,12 +67,6 @@ namespace UnityEngine
 
 		public Transform FindChild(string path) { return Find(path); }
 
-		public void DetachChildren()
-		{
-			foreach (var child in children.ToArray())
-				child.parent = null;
-		}
-
 		public Vector3 position
 		{
 			get { return parentValue == null ? localPosition : parentValue.TransformPoint(localPosition); }
@@ -94,12 +88,6 @@ namespace UnityEngine
 		{
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 forward
@@ -127,12 +115,6 @@ namespace UnityEngine
 		static float Divide(float a, float b) { return b == 0 ? 0 : a / b; }
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
 
 		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
 		{
