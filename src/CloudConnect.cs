@@ -151,6 +151,7 @@ public class CloudConnect : PhotonSingleton<CloudConnect> {
 
     //Disconnect the network, this can be used to exit the current game
     public void Disconnect() {
+        StopAllCoroutines();
         PhotonNetwork.Disconnect();
         otherPlayers = null;
         rooms = null;

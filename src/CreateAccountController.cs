@@ -2,8 +2,8 @@ using UnityEngine;
 using BackendService;
 
 /// <summary>
-/// Sign-up form handler. It validates the inputs, creates the account, and then saves a starting
-/// player profile under the same username.
+/// Sign-up form handler. It validates the inputs and creates the account with a starting player
+/// profile under the same username.
 /// </summary>
 [RequireComponent(typeof(UIButton))]
 public class CreateAccountController : MonoBehaviour
@@ -43,6 +43,7 @@ public class CreateAccountController : MonoBehaviour
             Debug.LogError("Birth Date is not valid!");
             return;
         }
+        userInfo.PlayerInfo = NewPlayerInfo();
         IAsyncOperation signUpOp = ServerHelper.Server.SignUp(userInfo);
         signUpOp.OnDone += OnSignUpDone;
         signUpOp.Start();
@@ -57,9 +58,8 @@ public class CreateAccountController : MonoBehaviour
         if (op.OperationState == OperationState.Success)
         {
             Debug.Log("Success");
-            label.text = "Saving PlayerInfo!";
-            SavePlayerInfo();
-            
+            // The profile went with the sign-up (no session is open to save it), so this is its save.
+            OnSavePlayerInfoDone(op);
         }
         else
         {
@@ -70,7 +70,7 @@ public class CreateAccountController : MonoBehaviour
         }
     }
 
-    void SavePlayerInfo()
+    PlayerInfo NewPlayerInfo()
     {
         PlayerInfo pInfo = new PlayerInfo();
         pInfo.SetToDefaultCharacter();
@@ -80,10 +80,7 @@ public class CreateAccountController : MonoBehaviour
         pInfo.level = 12;
         pInfo.experience = 5;
         pInfo.moveSpeed = 1.30f;
-        IAsyncOperation savePlayerInfoOP = ServerHelper.Server.SetPlayerInfo(pInfo);
-        savePlayerInfoOP.OnDone += OnSavePlayerInfoDone;
-        savePlayerInfoOP.Start();
-
+        return pInfo;
     }
 
     void OnSavePlayerInfoDone(IAsyncOperation op)

@@ -69,7 +69,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AStatusChangeReachesASubscriber()
+		public void AStatusChangeReachesASubscriberAlsoAfterAReconnectAndMyStatusIsSentAfterALogInAgain()
 		{
 			Accounts.Add(server, "bob");
 			InProcess.LogIn(new Credentials("alice", "secretalice"));
@@ -80,12 +80,20 @@ namespace Tests
 				player.Run("type EmailInput bob");
 				player.Run("type PasswordInput secretbob");
 				player.Run("click LogInButton");
-				InProcess.Until(() => bob.GetStatus() == PlayerStatus.Online);
+				InProcess.Until(() => bob.GetStatus() == PlayerStatus.InSaloon);
+				var first = server.Sessions.Single(s => s.User?.UserName == "alice");
+				first.Close();
+				InProcess.Until(() => server.Sessions.Any(s => s != first && s.User?.UserName == "alice"), 30);
 			}
-			// Only a change is sent, and the session keeps the last status set in this process.
-			var next = ServerHelper.Server.MyStatus == PlayerStatus.InSaloon ? PlayerStatus.InBattle : PlayerStatus.InSaloon;
-			ServerHelper.Server.MyStatus = next;
-			InProcess.Until(() => server.State.FindByName("alice").Status == EnumDesc<PlayerStatus>.GetDescription(next));
+			InProcess.Until(() => bob.GetStatus() == PlayerStatus.Offline);
+
+			ServerHelper.Server.MyStatus = PlayerStatus.InSaloon;
+			InProcess.Until(() => server.State.FindByName("alice").Status == Statuses.InSaloon);
+			ServerHelper.Server.LogOut();
+			InProcess.Until(() => server.State.FindByName("alice").Status == Statuses.Offline);
+			InProcess.LogIn(new Credentials("alice", "secretalice"));
+			ServerHelper.Server.MyStatus = PlayerStatus.InSaloon;
+			InProcess.Until(() => server.State.FindByName("alice").Status == Statuses.InSaloon);
 		}
 
 		[Fact]

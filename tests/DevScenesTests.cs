@@ -25,14 +25,23 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ChatTestSceneLogsInAndTheStatusPopupSetsTheStatus()
+		public void ChatTestSceneCreatesAnAccountLogsInAndTheStatusPopupSetsTheStatus()
 		{
 			var server = new StandInServer();
 			var address = server.Start();
-			Accounts.Add(server, "alice");
 			using (var player = new HostProcess(address))
 			{
 				player.Run("scene Controller");
+				player.Run("click CreateAccountButton");
+				player.Run("type UsernameInput alice");
+				player.Run("type NewPasswordInput secretalice");
+				player.Run("type EMailInput alice@example.com");
+				player.Run("type MobileInput 5550100");
+				player.Run("type BirthDateInput 2000-01-02");
+				player.Run("click CreateButton");
+				player.Until("CreateButton/Label: Done Sucessfully!");
+				player.Until("LogInButton/Label: Login");
+				Assert.Equal(12, Accounts.Profile(server, "alice").level);
 				player.Run("type EmailInput alice");
 				player.Run("type PasswordInput secretalice");
 				player.Run("click LogInButton");

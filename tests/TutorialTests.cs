@@ -46,9 +46,15 @@ namespace Tests
 				Tap(carol);
 				carol.Until(Caption("You are ready for the Saloon!"));
 				carol.Until("NameLabel: carol");
+				carol.Run("wait 2");
+				Assert.Contains("scene: Saloon", carol.Run("show"));
 			}
+			// Logged in once: the Saloon was reached without a way back through the LogIn scene.
 			lock (server.Sync)
+			{
 				Assert.False(server.State.FindByName("carol").FirstLogIn);
+				Assert.Single(server.State.FindByName("carol").LogIns);
+			}
 			server.Stop();
 		}
 

@@ -178,9 +178,11 @@ namespace BackendService.Implementation {
 						reconnecter.OnDone += (op) => {
 							reconnecter = null;
 							// Only a failed re-authentication ends the session. A successful one
-							// keeps the current session.
+							// keeps the current session and subscribes again to the statuses it follows.
 							if (op.OperationState == OperationState.Fail) {
 								LogOut();
+							} else {
+								ResendSubscriptions();
 							}
 						};
 						reconnecter.Start();
@@ -329,6 +331,7 @@ namespace BackendService.Implementation {
 				WebSocket.Close();
 			}
 			statusDictionary.Clear();
+			myStatus = PlayerStatus.Offline;
 			InfoHolder.ClearPlayerInfo();
 		}
 
