@@ -68,7 +68,6 @@ namespace UnityEngine
 		/// <summary>Seconds; a placeholder clip has no samples.</summary>
 		public float length { get { return 0; } }
 	}
-	public class Material : Object { }
 	public class Mesh : Object { }
 	public class RuntimeAnimatorController : Object { }
 	public class Avatar : Object { }
