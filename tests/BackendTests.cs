@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using BackendService;
 using Servers;
 using Tests.Support;
@@ -112,6 +114,37 @@ namespace Tests
 			Assert.True(ServerHelper.Server.CurrentUserInfo.FirstLogIn);
 			InProcess.Run(ServerHelper.Server.SetFirstLogIn(false));
 			Assert.False(server.State.FindByName("carol").FirstLogIn);
+		}
+
+		[Fact]
+		public void ADeviceWithAnotherCalendarSendsAndReadsGregorianDates()
+		{
+			var culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+			try
+			{
+				var info = new SignUpInfo { Username = "carol", EMail = "carol@example.com", Password = "pw", CharacterName = "carol", BirthDate = new DateTime(2000, 1, 2) };
+				Assert.Equal(OperationState.Success, InProcess.Run(ServerHelper.Server.SignUp(info)).OperationState);
+				Assert.Equal("2000-01-02", server.State.FindByName("carol").BirthDate);
+				InProcess.LogIn(new Credentials("carol", "pw"));
+				Assert.Equal(new DateTime(2000, 1, 2), ServerHelper.Server.CurrentUserInfo.BirthDate);
+				// The server's clock is read in the Gregorian calendar too: the offset is a time zone's.
+				Assert.InRange(BackendService.Implementation.Server.ServerSingleton.TimeOffset, -14, 14);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void ALogInFailsWhenTheProfileCannotBeFetched()
+		{
+			// The password is taken, but the profile comes later than the game waits for a reply.
+			server.OnOrder("usr/gtUInf", call => { Thread.Sleep(4000); return Codes.NotFound; }, anonymous: true);
+			InProcess.LogIn(new Credentials("alice", "secretalice"));
+			Assert.Equal(SessionStatus.NotLoggedIn, ServerHelper.Server.SessionStatus);
+			Assert.Equal("Error Receiving Response!", ServerHelper.Server.LogInException.Message);
 		}
 	}
 }

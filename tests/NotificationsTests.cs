@@ -37,6 +37,40 @@ namespace Tests
 			server.Stop();
 		}
 
+		/// <summary>"See more" asks for the count it is given; a page that ends the list also fetches those newer
+		/// than its last, so one whose push was lost while the socket was down shows too.</summary>
+		[Fact]
+		public void OlderPagesTakeTheirCountAndBringNewerOnesThatWereMissed()
+		{
+			var server = new StandInServer();
+			InProcess.PointAt(server.Start());
+			var user = Accounts.Add(server, "gail");
+			var at = DateTime.UtcNow.AddDays(-1);
+			for (int i = 0; i < 10; i++)
+				Notifications.Add(server, user, "rwd", "old " + i, at = at.AddMinutes(1));
+			try
+			{
+				InProcess.LogIn(new Credentials("gail", "secretgail"));
+				var held = ServerHelper.NotificationServer.Notifications;
+				InProcess.Until(() => held.Count == 3);
+				InProcess.Run(ServerHelper.NotificationServer.GetOlderNotifications(5));
+				Assert.Equal(8, held.Count);
+
+				var first = server.Sessions.Single();
+				first.Close();
+				InProcess.Until(() => !server.Sessions.Contains(first));
+				Notifications.Add(server, user, "rwd", "missed", DateTime.UtcNow);
+				InProcess.Until(() => server.Sessions.Any(s => s.User == user), 30);
+				InProcess.Run(ServerHelper.NotificationServer.GetOlderNotifications(3));
+				InProcess.Until(() => held.Any(n => n.RewardNotificationText == "missed"));
+			}
+			finally
+			{
+				ServerHelper.Server.LogOut();
+				server.Stop();
+			}
+		}
+
 		/// <summary>The shown label whose text passes the test, or null.</summary>
 		static GameObject Label(Func<string, bool> text)
 		{

@@ -76,7 +76,8 @@ namespace Tests
 				lock (server.Sync)
 					server.State.Area<SocialState>().Accounts.Add(new SocialAccountRecord { Platform = "Facebook", Id = 1, User = user, Fan = true });
 				bob.Run("click BackButton");
-				bob.Until("Grid/0: Congrats! You got 100 Yellow Coins");
+				// The server's invite request, fetched with the newer ones, comes first.
+				bob.Until("Grid/1: Congrats! You got 100 Yellow Coins");
 				bob.Run("wait 1");
 			}
 			var profile = Accounts.Profile(server, "bob");

@@ -97,11 +97,11 @@ namespace BackendService
         {
             get
             {
-                return BirthDate.ToString("yyyy-MM-dd");
+                return BirthDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
             }
             set
             {
-                BirthDate = DateTime.ParseExact(value, "yyyy-MM-dd", null);
+                BirthDate = DateTime.ParseExact(value, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         [DataMember("char")]

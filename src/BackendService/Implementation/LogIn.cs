@@ -114,7 +114,7 @@ namespace BackendService.Implementation
                     }
                     else
                     {
-                        FinalizeExecution(OperationState.Fail, new Exception(sendOrderOp.ResponseOrder.Data.ToString()));
+                        FinalizeExecution(OperationState.Fail, new Exception((sendOrderOp.ResponseOrder.Data ?? "No Response Data") + ""));
                         forceClose = true;
                     }
                 }
@@ -150,6 +150,11 @@ namespace BackendService.Implementation
 
             var profileFetcher = new UserProfileFetcher(null, null, getSelf: true);
             yield return profileFetcher;
+            if (profileFetcher.OperationState == OperationState.Fail)
+            {
+                FinalizeExecution(OperationState.Fail, profileFetcher.Exception);
+                yield break;
+            }
             UserInfo = profileFetcher.UserInfo;
 
             yield return FetchServerTime();

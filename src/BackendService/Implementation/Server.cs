@@ -86,10 +86,14 @@ namespace BackendService.Implementation {
 		/// invoked from EnqueueOrderMessage inside the socket handler, not from Update.
 		/// </summary>
 		public void AddOrderCallback(string orderID, Action<Order> callback) {
-			orderCallbacks[orderID] = callback;
+			lock (orderCallbacks) {
+				orderCallbacks[orderID] = callback;
+			}
 		}
 		public void ClearOrderCallback(string orderID) {
-			orderCallbacks.Remove(orderID);
+			lock (orderCallbacks) {
+				orderCallbacks.Remove(orderID);
+			}
 		}
 
 		#endregion
@@ -216,10 +220,12 @@ namespace BackendService.Implementation {
 		private void EnqueueOrderMessage(string message) {
 			try {
 				var order = SimpleJson.DeserializeObject<Order>(message);
-				if (!string.IsNullOrEmpty(order.ID) && orderCallbacks.ContainsKey(order.ID)) {
-					orderCallbacks[order.ID](order);
-				} else {
-					pendingOrders.Enqueue(order);
+				lock (orderCallbacks) {
+					if (!string.IsNullOrEmpty(order.ID) && orderCallbacks.ContainsKey(order.ID)) {
+						orderCallbacks[order.ID](order);
+					} else {
+						pendingOrders.Enqueue(order);
+					}
 				}
 			} catch (Exception) {
 				UnityEngine.Debug.LogError("Unrecognized Order: " + message);
@@ -399,7 +405,7 @@ namespace BackendService.Implementation {
 
 		private void AdjustServerTime(string serverTimeText) {
 			DateTime ST;
-			if (!DateTime.TryParseExact(serverTimeText, "yyyy-MM-dd'T'HH:mm:ss.fff'Z'", null, System.Globalization.DateTimeStyles.None, out ST)) {
+			if (!DateTime.TryParseExact(serverTimeText, "yyyy-MM-dd'T'HH:mm:ss.fff'Z'", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out ST)) {
 				UnityEngine.Debug.LogError(String.Format("Couldn't parse ServerTime: {0}, trying to depend on UtcNow", serverTimeText));
 				ST = DateTime.UtcNow;
 			}
@@ -425,10 +431,10 @@ namespace BackendService.Implementation {
 		internal string LocalToString(DateTime localTime) {
 			DateTime serverTime = LocalToServer(localTime);
 			// The result has a literal Z suffix and carries the server-clock time.
-			return serverTime.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			return serverTime.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", System.Globalization.CultureInfo.InvariantCulture);
 		}
 		internal string ServerToString(DateTime serverTime) {
-			return serverTime.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			return serverTime.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", System.Globalization.CultureInfo.InvariantCulture);
 		}
 		#endregion
 		#endregion
@@ -539,7 +545,7 @@ namespace BackendService.Implementation {
 				if (input is DateTime) {
 					var dateTime = (DateTime)input;
 					if (dateTime.Hour == 0 && dateTime.Minute == 0 && dateTime.Second == 0 && dateTime.Millisecond == 0) {
-						output = dateTime.ToString("yyyy-MM-dd");
+						output = dateTime.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 					} else {
 						output = Server.ServerSingleton.LocalToString(dateTime);
 					}
@@ -563,7 +569,7 @@ namespace BackendService.Implementation {
 						return null;
 					}
 					DateTime parsed;
-					if (text != null && DateTime.TryParseExact(text, Utils.ISO8601Formats, null, System.Globalization.DateTimeStyles.None, out parsed)) {
+					if (text != null && DateTime.TryParseExact(text, Utils.ISO8601Formats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsed)) {
 						return Server.ServerSingleton.ServerToLocal(parsed);
 					}
 					throw new Exception("Invalid DateTime Value!");

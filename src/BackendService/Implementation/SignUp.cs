@@ -73,7 +73,7 @@ namespace BackendService.Implementation {
 			yield return orderSender;
 			if (orderSender.OperationState != OperationState.Success || !"OK".Equals(orderSender.ResponseOrder.Data)) {
 				// The failure message is the server's response data, or the send's own failure.
-				FinalizeExecution(OperationState.Fail, orderSender.ResponseOrder == null ? orderSender.Exception : new System.Exception(orderSender.ResponseOrder.Data.ToString()));
+				FinalizeExecution(OperationState.Fail, orderSender.ResponseOrder == null ? orderSender.Exception : new System.Exception((orderSender.ResponseOrder.Data ?? "No Response Data") + ""));
 				yield break;
 			}
 			

@@ -78,11 +78,10 @@ namespace BackendService.Implementation
         [DataMember("FacebookBirthday")]
         public string FacebookBirthdayText
         {
-            get { return FacebookBirthday.HasValue ? FacebookBirthday.Value.ToString("MM/dd/yyyy") : null; }
+            get { return FacebookBirthday.HasValue ? FacebookBirthday.Value.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) : null; }
             // Null or empty text gives no birthday. Any other text must match the pattern exactly,
-            // or ParseExact throws. No provider is passed, so '/' is the current culture's date
-            // separator.
-            private set { FacebookBirthday = string.IsNullOrEmpty(value) ? null : (DateTime?) DateTime.ParseExact(value, "MM/dd/yyyy", null); }
+            // or ParseExact throws. The invariant culture keeps '/' a slash and the year Gregorian.
+            private set { FacebookBirthday = string.IsNullOrEmpty(value) ? null : (DateTime?) DateTime.ParseExact(value, "MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture); }
         }
         #endregion
 

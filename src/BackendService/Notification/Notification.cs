@@ -36,7 +36,7 @@ namespace BackendService.Notification
         public CaseInsensetiveString OtherUsername
         {
             get { return (CaseInsensetiveString)(string)MiscData; }
-            private set { MiscData = value; }
+            private set { MiscData = (string)value; }
         }
         public string RewardNotificationText
         {

@@ -48,6 +48,7 @@ namespace BackendService.Implementation.Social
 			yield return getUserInfoReq.Execute();
 			if (getUserInfoReq.IsFailed)
 			{
+				FinalizeExecution(OperationState.Fail, new System.Exception(getUserInfoReq.Error));
 				yield break;
 			}
 

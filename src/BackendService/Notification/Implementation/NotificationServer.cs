@@ -77,9 +77,9 @@ namespace BackendService.Notification.Implementation
 
         public IAsyncOperation GetOlderNotifications(int count)
         {
-            // The offset is the number already held, so the page starts after them. The count
-            // argument is not passed on, and the fetcher is returned unstarted.
-            NotificationsFetcher fetcher = new NotificationsFetcher(notifications.Count, 3);
+            // The offset is the number already held, so the page starts after them. The fetcher is
+            // returned unstarted.
+            NotificationsFetcher fetcher = new NotificationsFetcher(notifications.Count, count);
             fetcher.OnDone += o =>
             {
                 if (fetcher.Notifications != null)
@@ -114,7 +114,7 @@ namespace BackendService.Notification.Implementation
             index = ~index;
             notifications.Insert(index, n);
 
-            if (index == notifications.Count)
+            if (index == notifications.Count - 1)
             {
                 FetchNewerNotifications(n);
             }

@@ -45,7 +45,7 @@ namespace BackendService.Notification.Implementation
 
             // Any reply that is not a JSON array is treated as an error, and its text becomes the
             // message.
-            if (orderSender.ResponseOrder.Data.GetType() != typeof (JsonArray))
+            if (!(orderSender.ResponseOrder.Data is JsonArray))
             {
                 FinalizeExecution(OperationState.Fail, new Exception((orderSender.ResponseOrder.Data ?? "No Response Data") + ""));
             }

@@ -33,7 +33,7 @@ namespace BackendService.Notification.Implementation
             }
             else
             {
-                FinalizeExecution(OperationState.Fail, orderSender.Exception);
+                FinalizeExecution(OperationState.Fail, new System.Exception((orderSender.ResponseOrder.Data ?? "No Response Data") + ""));
             }
         }
 		#endregion
