@@ -8,6 +8,7 @@ internal sealed class BattleManager : PhotonSingleton<BattleManager>
     private bool _playerSpawned;
     private bool _enemySpawned;
     private bool _myPlayerReady;
+    private bool _battleFinished;
 
     public int WaitDelay = 5;
     [HideInInspector]
@@ -136,6 +137,10 @@ internal sealed class BattleManager : PhotonSingleton<BattleManager>
     [RPC]
     private void OnRpcLoadSaloon(bool losing, bool hadExp)
     {
+        // A flee, a death and the enemy's leaving each end the battle; only the first one counts.
+        if (_battleFinished) return;
+        _battleFinished = true;
+
         GameObject enemy = PhotonSingleton<BattleManager>.Instance.Enemy;
         int enemyHeadshots = (enemy != null) ? enemy.GetComponent<HealthManager>().Headshots : 0;
 

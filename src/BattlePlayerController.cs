@@ -204,8 +204,9 @@ public class BattlePlayerController : Photon.MonoBehaviour
         // eulerAngles.x lies in 0..360. Aiming 5° down gives x = 5 and a bend of 5. Aiming 5° up
         // gives 355 and a bend of -345, which turns the same as +15.
         BendAngle = -rotation.eulerAngles.x + 10;
-        // The body's own yaw is added to the target's world yaw.
-        UpperTilt = rotation.eulerAngles.y + myTransform.eulerAngles.y;
+        // The body's own yaw is taken off the target's world yaw: LateUpdate adds UpperTilt to the
+        // chest's world yaw, which already holds it.
+        UpperTilt = rotation.eulerAngles.y - myTransform.eulerAngles.y;
     }
 
     /// <summary>
@@ -622,7 +623,7 @@ public class BattlePlayerController : Photon.MonoBehaviour
                 }
                 else animator.SetBool(AnimatorHashes.Shoot, false);
 
-                int hashName2 = animator.GetAnimatorTransitionInfo(0).GetHashCode();
+                int hashName2 = animator.GetAnimatorTransitionInfo(0).nameHash;
                 if (hashName2 == AnimatorHashes.RunShootingTransition)
                 {
                     // Jumping straight into the target state at the same normalized time, plus

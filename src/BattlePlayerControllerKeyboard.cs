@@ -74,7 +74,7 @@ public class BattlePlayerControllerKeyboard : MonoBehaviour
         IsInReloading = isReloading;
 
         RaycastHit hit;
-        if (isActionKeyDown && Physics.Raycast(UICamera.currentCamera.ScreenPointToRay(Input.mousePosition),out hit,1 << LayerMask.NameToLayer("GUI")))
+        if (isActionKeyDown && Physics.Raycast(UICamera.currentCamera.ScreenPointToRay(Input.mousePosition),out hit,float.PositiveInfinity,1 << LayerMask.NameToLayer("GUI")))
         {
             UISprite sprite = hit.collider.GetComponent<UISprite>();
 

@@ -110,8 +110,8 @@ public class PowerupsPouch : MonoBehaviour
 
             if (powerup != null)
             {
-                // Throwables go to the weapon selector, while throwable powerups are remembered by
-                // prefab name for the controller.
+                // Weapon powerups go to the weapon selector, while throwable powerups are remembered
+                // by prefab name for the controller.
                 if (powerup.type == PowerupTypes.WeaponPowerup)
                     wsm.WeaponPowerup = Item;
                 else if (powerup.type == PowerupTypes.ThrowablePowerup)

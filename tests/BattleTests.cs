@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Threading;
 using Servers;
 using Tests.Support;
 using Xunit;
@@ -19,21 +21,27 @@ namespace Tests
 			using (var alice = new HostProcess(address))
 			using (var bob = new HostProcess(address))
 			{
-				alice.LogIn("alice");
-				bob.LogIn("bob");
-				alice.Until("NameLabel: bob");
-				alice.Run("wait 1.5");
-				alice.Run("drag -20");
-				alice.Run("wait 0.5");
-				alice.Run("click SaloonManager");
-				alice.Run("click ChallengeButton");
-				bob.Until("CounterLabel: 2");
+				Challenge(alice, bob);
 				play(alice, bob);
 				alice.Until("scene: Saloon");
 				bob.Until("scene: Saloon");
 			}
 			check(Accounts.Profile(server, "alice"), Accounts.Profile(server, "bob"));
 			server.Stop();
+		}
+
+		/// <summary>Both log in, alice challenges bob, and the countdown runs on bob's screen.</summary>
+		static void Challenge(HostProcess alice, HostProcess bob)
+		{
+			alice.LogIn("alice");
+			bob.LogIn("bob");
+			alice.Until("NameLabel: bob");
+			alice.Run("wait 1.5");
+			alice.Run("drag -20");
+			alice.Run("wait 0.5");
+			alice.Run("click SaloonManager");
+			alice.Run("click ChallengeButton");
+			bob.Until("CounterLabel: 2");
 		}
 
 		/// <summary>A tap at x, y (the power-up button is at 800, 120).</summary>
@@ -73,16 +81,22 @@ namespace Tests
 			});
 		}
 
-		/// <summary>The slipper hurts alice only, and bob's used hot item goes while his "None" power-up stays.</summary>
+		/// <summary>alice's weapon power-up (Long Magazine) doubles her clip; the slipper hurts alice only, and
+		/// bob's used hot item goes while his "None" power-up stays.</summary>
 		[Fact]
 		public void AThrownSlipperHitsTheEnemyAndTheChallengedPlayerFlees()
 		{
 			Battle(server => {
+				var alice = Accounts.Profile(server, "alice");
 				var bob = Accounts.Profile(server, "bob");
+				alice.inventory.Equip(alice.inventory.BuyItemRedCoins(Store.GetInstance().FindSingleStoreItem(87)), null);
 				bob.inventory.Equip(bob.inventory.BuyItemYellowCoins(Store.GetInstance().FindSingleStoreItem(99)), null);
-				lock (server.Sync)
+				lock (server.Sync) {
+					server.State.FindByName("alice").Profile = alice.ToJsonString();
 					server.State.FindByName("bob").Profile = bob.ToJsonString();
+				}
 			}, (alice, bob) => {
+				Assert.Contains("AmmoLabel: 12", alice.Run("show"));
 				bob.Run("wait 2.5");
 				Tap(bob, 800, 120, "3");
 				alice.Until("PlayerHealthBar: 0.");
@@ -96,6 +110,34 @@ namespace Tests
 				Assert.Null(bob.inventory.hotItem);
 				Assert.Equal("None", bob.inventory.GetEquippedItem(StoreItemType.PowerUp)?.Name);
 			});
+		}
+
+		/// <summary>bob flees and quits while the backend still holds both uploads, so his leaving reaches
+		/// alice after his flee: her battle ends once, as the flee (no experience, so no level-up notifications).</summary>
+		[Fact]
+		public void AnEnemyWhoFleesAndQuitsEndsTheBattleOnce()
+		{
+			var server = new StandInServer();
+			var address = server.Start();
+			Accounts.Add(server, "alice");
+			Accounts.Add(server, "bob");
+			using (var alice = new HostProcess(address))
+			using (var bob = new HostProcess(address))
+			{
+				Challenge(alice, bob);
+				lock (server.Sync)
+				{
+					bob.Run("click FleeButton");
+					bob.Run("quit");
+					while (server.State.Area<PhotonRelay>().Rooms.Values.Any(actors => actors.Contains("bob")))
+						Thread.Sleep(100);
+					alice.Run("wait 1");
+				}
+				alice.Until("scene: Saloon");
+			}
+			lock (server.Sync)
+				Assert.Empty(Notifications.Of(server.State, server.State.FindByName("alice")));
+			server.Stop();
 		}
 	}
 }

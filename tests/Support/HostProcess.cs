@@ -100,6 +100,9 @@ namespace Tests.Support
 			catch (InvalidOperationException)
 			{
 			}
+			catch (IOException) // it quit already
+			{
+			}
 		}
 	}
 }

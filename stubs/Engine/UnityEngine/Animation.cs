@@ -14,6 +14,7 @@ namespace UnityEngine
 
 	public struct AnimatorTransitionInfo
 	{
+		public int nameHash;
 	}
 
 	public class Animator : Behaviour
