@@ -610,7 +610,8 @@ public class BattlePlayerController : Photon.MonoBehaviour
                     if (isShooting)
                     {
                         // Callbacks client methods
-                        photonView.RPC("SetBulletDistination", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer, BulletDistination, muzzleHitEventCallback);
+                        if (!PhotonNetwork.offlineMode)
+                            photonView.RPC("SetBulletDistination", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer, BulletDistination, muzzleHitEventCallback);
 
                         // Update local animation
                         animator.SetBool(AnimatorHashes.Shoot, isShooting);

@@ -33,8 +33,11 @@ public class HealthManager : Photon.MonoBehaviour
             myController.Deactivate(stunTime, true);
         }
 
-        photonView.RPC("OnRpcRecieveShot", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer,
-            (byte)state, weaponPower, randomFactor, stunTime);
+        if (!PhotonNetwork.offlineMode)
+        {
+            photonView.RPC("OnRpcRecieveShot", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer,
+                (byte)state, weaponPower, randomFactor, stunTime);
+        }
     }
 
     [RPC]
@@ -80,7 +83,7 @@ public class HealthManager : Photon.MonoBehaviour
         int damage = Mathf.FloorToInt(weaponPower * randomFactor * damageMultiplier);
         HP -= damage;
 
-        UnitySingleton<BattleGuiManager>.Instance.UpdateHealthBar(gameObject == PhotonSingleton<BattleManager>.Instance.Enemy, HP / 100f);
+        UnitySingleton<BattleGuiManager>.Instance.UpdateHealthBar(gameObject == PhotonSingleton<BattleManager>.Instance.Enemy, HP / _maxHealth);
 
         if (HP <= 0)
         {

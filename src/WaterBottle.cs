@@ -42,9 +42,9 @@ public class WaterBottle : Powerup
         // from the hand, but to be affected by physics.
         transform.parent = null;
         transform.rigidbody.isKinematic = false;
-        // A fixed ForceMode.Force push of 100 sideways (negative for left) and 200 downward,
+        // A fixed ForceMode.Force push of 100 sideways (negative for left) and 200 upward,
         // independent of where the enemy is.
-        transform.rigidbody.AddForce(throwToLeft ? -100f : 100f, -200f, 0f);
+        transform.rigidbody.AddForce(throwToLeft ? -100f : 100f, 200f, 0f);
     }
 
     public override void Mount(GameObject player)

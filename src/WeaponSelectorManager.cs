@@ -15,10 +15,11 @@ public class WeaponSelectorManager : MonoBehaviour
     {
         // The power-up is applied before Init, and Init then fills the clip to the raised
         // capacity.
-        Weapon weapon = Instantiate(Resources.Load("Prefabs/Weapons/" + weaponName, typeof(Weapon))) as Weapon;
+        Weapon weapon = Resources.Load("Prefabs/Weapons/" + weaponName, typeof(Weapon)) as Weapon;
         if (weapon == null) {
             return false;
         }
+        weapon = Instantiate(weapon) as Weapon;
         if (WeaponPowerup != null)
         {
             weapon.UsePowerupItem(WeaponPowerup.StoreItem);
@@ -27,6 +28,7 @@ public class WeaponSelectorManager : MonoBehaviour
         RuntimeAnimatorController ctrlr = Resources.Load(string.Format("Animators/Battle/{0}/{1}/{0}Animator",weapon.WeaponCategory, gender.ToString())) as RuntimeAnimatorController;
         if (ctrlr == null) {
             // Failure leaves UsedWeapon and the controller unchanged.
+            Destroy(weapon.gameObject);
             return false;
         }
         BattlePlayerController plrCtrlr = GetComponent<BattlePlayerController>();
