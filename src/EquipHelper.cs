@@ -27,8 +27,8 @@ public class EquipHelper
                 break;
 	        case StoreItemType.PowerUp:
                 UnEquip(StoreItemType.PowerUp, instancedBody);
-                OnPowerUpItemEquipped(item, instancedBody);
                 OnHotItemDiscarded(inventory.hotItem, instancedBody);
+                OnPowerUpItemEquipped(item, instancedBody);
                 break;
 	        case StoreItemType.Extension:
 		        break;

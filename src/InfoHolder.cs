@@ -145,7 +145,9 @@ public class InfoHolder
         {
             bool success = op.OperationState == BackendService.OperationState.Success;
             
-            if(success && op.ReturnValue != null)
+            // With no player info held (after logout, or before login) there is nothing to compare
+            // with or to replace.
+            if(success && op.ReturnValue != null && _playerInfo != null)
             {
                 FindChanges(_playerInfo, op.ReturnValue as PlayerInfo);
                 _playerInfo = op.ReturnValue as PlayerInfo;

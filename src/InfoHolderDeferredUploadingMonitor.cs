@@ -23,8 +23,10 @@ internal class InfoHolderDeferredUploadingMonitor : MonoBehaviour
 
 		Debug.Log("Deferred uploading requested...");
 
-		// Waits one frame after the load before uploading.
+		// Waits one frame after the load before uploading, and then for any upload still running.
 		yield return null;
+		while (InfoHolder.IsAlreadyUploading())
+			yield return null;
 
 		InfoHolder.UploadPlayerInfo(info, (s) =>
 		{

@@ -94,7 +94,7 @@ public class PlayerInfo {
 		case Gender.Male :
 			inventory.PurchaseCustomizationItem(hairStyles.ShortHair_male, CustomizationStyle.HairStyle);
 			inventory.PurchaseCustomizationItem(torsoStyles.BlueTShirt_male, CustomizationStyle.BodyStyle);
-			inventory.PurchaseCustomizationItem(legsStyles.SlimJeans_female, CustomizationStyle.LegsStyle);
+			inventory.PurchaseCustomizationItem(legsStyles.SlimJeans_male, CustomizationStyle.LegsStyle);
 			inventory.PurchaseCustomizationItem(shoesStyles.CasualShoes_male, CustomizationStyle.ShoesStyle);
 			inventory.PurchaseCustomizationItem(handsStyles.BareHands_male, CustomizationStyle.HandsStyle);
 			inventory.PurchaseCustomizationItem(headStyles.CleanShaven_male, CustomizationStyle.FaceStyle);

@@ -219,10 +219,10 @@ public class SignUpGuiManager : MonoBehaviour
             Debug.Log("search operation is null ");
             return;
         }
-        // A null ReturnValue means no user has this email.
+        // A null ReturnValue from a lookup that did not fail means no user has this email.
         var userInfo = (UserInfo)obj.ReturnValue;
-        if (userInfo != null)
-            showErrorMesg("Email already found.");
+        if (userInfo != null || obj.OperationState == OperationState.Fail)
+            showErrorMesg(userInfo != null ? "Email already found." : obj.Exception.Message);
         else
             this.GoToChooseGenderPage();
         NGUtils.SetEnabledForAllWidgets(this.signupPage.transform, true);
@@ -257,16 +257,17 @@ public class SignUpGuiManager : MonoBehaviour
 
     private void searchOperation_OnDone(IAsyncOperation obj)
     {
-	    // A null user means the nickname is free, and sign-up starts straight away.
+	    // A null user from a lookup that did not fail means the nickname is free, and sign-up starts
+	    // straight away.
 	    var userInfo = (UserInfo) obj.ReturnValue;
-        if (userInfo == null)
+        if (userInfo == null && obj.OperationState != OperationState.Fail)
         {
             NGUtils.SetEnabledForAllWidgets(nicknamePage.transform, false);
             this.DoSignUp();
         }
         else
         {
-            this.showErrorMesg("NickName already used.");
+            this.showErrorMesg(userInfo != null ? "NickName already used." : obj.Exception.Message);
             NGUtils.SetEnabledForAllWidgets(nicknamePage.transform, true);
         }
     }

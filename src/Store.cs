@@ -438,7 +438,7 @@ public class StoreItem {
     public StoreItem(List<StoreItemMesh> meshesArg, StoreItemType storeItemTypeArg, CustomizationStyle custmizationStyleArg,
         DisplayMode displayModeArg, Gender genderArg, int yellowPriceArg, int redPriceArg, int targetLevelArg, string descriptionArg,
         string displayNameGUIArg, int idArg) {
-        Initialize(meshesArg, storeItemTypeArg, custmizationStyleArg, genderArg, DisplayMode.OnCharacter, 0, 0, 1, string.Empty, displayNameGUIArg, idArg);
+        Initialize(meshesArg, storeItemTypeArg, custmizationStyleArg, genderArg, displayModeArg, yellowPriceArg, redPriceArg, targetLevelArg, descriptionArg, displayNameGUIArg, idArg);
     }
 
     public StoreItem(StoreItemMesh meshArg, StoreItemType storeItemTypeArg, CustomizationStyle custmizationStyleArg,
@@ -452,7 +452,7 @@ public class StoreItem {
             meshArg.name += "_1";
             _meshes.Add(meshArg);
         }
-        Initialize(_meshes, storeItemTypeArg, custmizationStyleArg, genderArg, DisplayMode.OnCharacter, 0, 0, 1, string.Empty, displayNameGUIArg, idArg);
+        Initialize(_meshes, storeItemTypeArg, custmizationStyleArg, genderArg, displayModeArg, yellowPriceArg, redPriceArg, targetLevelArg, descriptionArg, displayNameGUIArg, idArg);
     }
 
     public string PrefabName {
@@ -471,6 +471,8 @@ public class StoreItem {
         this.storeItemType = storeItemTypeArg;
         this.customizationStyle = custmizationStyleArg;
         this.gender = genderArg;
+        this.displayMode = displayModeArg;
+        this.description = descriptionArg;
         this.displayNameGUI = displayNameGUIArg;
         this.yellowGoldPrice = yellowPriceArg;
         this.redGoldPrice = redPriceArg;

@@ -47,6 +47,7 @@ public class StoreSceneLogic : MonoBehaviour
     private Previewer _previewer;
 
     private GameObject _instancedBody = null;
+    private Coroutine _listReposition;
 
     void Start()
     {
@@ -156,8 +157,8 @@ public class StoreSceneLogic : MonoBehaviour
     {
         foreach (var item in items)
         {
-            // An item counts as free when its yellow price is zero, whatever its red price.
-            if (item.yellowGoldPrice == 0)
+            // An item counts as free when both its prices are zero, as for the buy buttons.
+            if (item.yellowGoldPrice == 0 && item.redGoldPrice == 0)
             {
                 if (!_playerInfo.inventory.HasItem(item))
                 {
@@ -309,8 +310,9 @@ public class StoreSceneLogic : MonoBehaviour
         }
         _previewer.Preview(_selectedItem);
 
-        StopCoroutine("OnListReposition");
-        StartCoroutine(OnListReposition(grid, _selectedItem)); // must be one frame latter, so grid must update first
+        if (_listReposition != null)
+            StopCoroutine(_listReposition);
+        _listReposition = StartCoroutine(OnListReposition(grid, _selectedItem)); // must be one frame latter, so grid must update first
 
         if(notifiedItem != null)
         {

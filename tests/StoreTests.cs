@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using BackendService;
 using Servers;
 using Tests.Support;
@@ -8,12 +10,15 @@ namespace Tests
 {
 	public class StoreTests
 	{
-		/// <summary>A player in the Store, logged in with the given level and yellow coins.</summary>
-		static HostProcess InStore(StandInServer server, string name, int level, int yellowCoins)
+		/// <summary>A player in the Store, logged in with the given level and yellow coins (and what else the
+		/// outfit step gives the inventory).</summary>
+		static HostProcess InStore(StandInServer server, string name, int level, int yellowCoins, Action<Inventory> outfit = null)
 		{
 			var user = Accounts.Add(server, name);
 			var info = Accounts.Profile(server, name);
 			info.level = level;
+			if (outfit != null)
+				outfit(info.inventory);
 			info.inventory.yellowCoins = yellowCoins;
 			user.Profile = info.ToJsonString();
 			var player = new HostProcess(server.Address);
@@ -72,6 +77,174 @@ namespace Tests
 				Assert.DoesNotContain("00023/YellowPrice", shown);
 			}
 			server.Stop();
+		}
+
+		static bool Shown(PlayerInfo info, string name)
+		{
+			return info.inventory.Items.Single(i => i.Name == name).Visible;
+		}
+
+		/// <summary>A power-up bought while a hot item of its style is held still covers that style.</summary>
+		[Fact]
+		public void BootsBoughtWhileHotBootsAreHeldCoverTheShoes()
+		{
+			var server = new StandInServer();
+			server.Start();
+			using (var player = InStore(server, "finn", 3, 1000, inventory => inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(95))))
+			{
+				player.Run("click CategorySelector/Next");
+				player.Run("click CategorySelector/Next");
+				player.Run("click 00073");
+				player.Run("click YellowBuy");
+				player.Run("click BackButton");
+				UntilUploaded(player, server, "finn", 700);
+			}
+			var info = Accounts.Profile(server, "finn");
+			server.Stop();
+			Assert.True(Shown(info, "Speed Boots"));
+			Assert.False(Shown(info, "Casual Shoes"));
+		}
+
+		/// <summary>A body belt left over with no belt-mounted item shown is dropped, and the worn power-up stays.</summary>
+		[Fact]
+		public void DroppingALeftoverBeltKeepsTheWornPowerUp()
+		{
+			var server = new StandInServer();
+			server.Start();
+			using (var player = InStore(server, "kim", 3, 1000, inventory => {
+				inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(60));
+				inventory.Equip(inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(73)), null);
+			}))
+			{
+				player.Run("click OptionSelector/Next");
+				player.Run("click OptionSelector/Next");
+				player.Run("click 00026");
+				player.Run("click YellowBuy");
+				player.Run("click BackButton");
+				UntilUploaded(player, server, "kim", 880);
+			}
+			var info = Accounts.Profile(server, "kim");
+			server.Stop();
+			Assert.False(info.inventory.HasItem(Store.GetInstance().FindStoreItem(60)));
+			Assert.Equal("Speed Boots", info.inventory.GetEquippedItem(StoreItemType.PowerUp)?.Name);
+		}
+
+		/// <summary>A worn hot helmet hides the hair, though a helmet that is not worn comes first in the inventory.</summary>
+		[Fact]
+		public void AWornHelmetHidesTheHairThoughAnUnwornOneComesFirst()
+		{
+			var server = new StandInServer();
+			server.Start();
+			using (var player = InStore(server, "gina", 4, 1000, inventory => {
+				inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(85));
+				inventory.Equip(inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(100)), null);
+				inventory.hotItem.SetVisible(true, null);
+			}))
+			{
+				player.Run("click OptionSelector/Next");
+				player.Run("click OptionSelector/Next");
+				player.Run("click 00026");
+				player.Run("click YellowBuy");
+				player.Run("click BackButton");
+				UntilUploaded(player, server, "gina", 880);
+			}
+			var info = Accounts.Profile(server, "gina");
+			server.Stop();
+			Assert.False(Shown(info, "Short Hair"));
+		}
+
+		/// <summary>The Store opened in-process on a catalogue whose Energy Drink costs one red coin and no
+		/// yellow: the Store grants it only when it costs nothing at all.</summary>
+		[Fact]
+		public void AnItemPricedOnlyInRedCoinsIsNotGrantedForFree()
+		{
+			var server = new StandInServer();
+			InProcess.PointAt(server.Start());
+			Accounts.Add(server, "hank");
+			InProcess.LogIn(new Credentials("hank", "secrethank"));
+			try
+			{
+				InProcess.LoadScene("Store");
+				var drink = Store.GetInstance().FindStoreItem(102);
+				drink.yellowGoldPrice = 0;
+				EnginePlayer.RunFrame();
+				var before = InfoHolder.GetPlayerInfo();
+				UICamera.Click(GameObject.Find("Store/IapStoreButton"));
+				InProcess.Until(() => InfoHolder.GetPlayerInfo() != before);
+				Assert.False(InfoHolder.GetPlayerInfo().inventory.HasItem(drink));
+			}
+			finally
+			{
+				ServerHelper.Server.LogOut();
+				server.Stop();
+			}
+		}
+
+		/// <summary>The Store's upload on the way to the in-app store waits on the server while the player
+		/// goes back, buys and goes again: the second upload follows the first.</summary>
+		[Fact]
+		public void AStoreUploadAskedForWhileAnotherRunsIsSentAfterIt()
+		{
+			var server = new StandInServer();
+			InProcess.PointAt(server.Start());
+			var user = Accounts.Add(server, "ivy");
+			var info = Accounts.Profile(server, "ivy");
+			info.level = 2;
+			user.Profile = info.ToJsonString();
+			InProcess.LogIn(new Credentials("ivy", "secretivy"));
+			try
+			{
+				InProcess.LoadScene("Store");
+				EnginePlayer.RunFrame();
+				lock (server.Sync)
+				{
+					UICamera.Click(GameObject.Find("Store/IapStoreButton"));
+					InProcess.Until(() => InfoHolder.IsAlreadyUploading());
+					UICamera.Click(GameObject.Find("StoreIap/BackButton"));
+					InProcess.Until(() => GameObject.Find("Store/LongItemSelector/Panel/Grid/00023") != null);
+					UICamera.Click(GameObject.Find("Store/LongItemSelector/Panel/Grid/00023"));
+					UICamera.Click(GameObject.Find("Store/YellowBuy"));
+					UICamera.Click(GameObject.Find("Store/IapStoreButton"));
+					for (int i = 0; i < 5; i++)
+						EnginePlayer.RunFrame();
+				}
+				InProcess.Until(() => Accounts.Profile(server, "ivy").inventory.yellowCoins == 400);
+			}
+			finally
+			{
+				ServerHelper.Server.LogOut();
+				server.Stop();
+			}
+		}
+
+		/// <summary>Logged in by the chat test scene, which holds no player info, the Store's uploads go
+		/// through one after the other.</summary>
+		[Fact]
+		public void StoreUploadsGoThroughWhenNoPlayerInfoIsHeld()
+		{
+			var server = new StandInServer();
+			var address = server.Start();
+			Accounts.Add(server, "jack");
+			using (var player = new HostProcess(address))
+			{
+				player.Run("scene Controller");
+				player.Run("type EmailInput jack");
+				player.Run("type PasswordInput secretjack");
+				player.Run("click LogInButton");
+				player.Until("gui button: New Group Chat...");
+				player.Run("scene Store");
+				player.Run("click IapStoreButton");
+				UntilUploaded(player, server, "jack", 100000);
+				player.Run("click BackButton");
+				player.Run("frames 2");
+				player.Run("click 00023");
+				player.Run("click YellowBuy");
+				player.Run("click IapStoreButton");
+				UntilUploaded(player, server, "jack", 99900);
+			}
+			var coins = Accounts.Profile(server, "jack").inventory.yellowCoins;
+			server.Stop();
+			Assert.Equal(99900, coins);
 		}
 
 		[Fact]

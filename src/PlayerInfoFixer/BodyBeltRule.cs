@@ -63,10 +63,12 @@ namespace PlayerInfoFixer
         private void ShowBodyBelt()
         {
             var itemInfo = GetBodyBelt();
-            // Created on demand in the gender-matching black style, so a belt exists again after
-            // HideBodyBelt removed it.
+            // Created on demand in the gender-matching style, so a belt exists again after
+            // HideBodyBelt removed it. A belt the player cannot afford is left out.
             if (itemInfo == null)
                 itemInfo = AddBodyBelt();
+            if (itemInfo == null)
+                return;
             itemInfo.SetVisible(true, instancedBody);
             playerInfo.inventory.Equip(itemInfo, instancedBody);
         }
@@ -76,7 +78,7 @@ namespace PlayerInfoFixer
             var item = GetBodyBelt();
             if (item != null)
             {
-                playerInfo.inventory.UnEquip(item, instancedBody);
+                item.SetEquipped(false, instancedBody);
                 // Removed rather than only hidden; the next ShowBodyBelt purchases a fresh one.
                 playerInfo.inventory.RemoveItem(item);
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace PlayerInfoFixer
@@ -50,12 +51,15 @@ namespace PlayerInfoFixer
         }
 
         /// <summary>
-        /// Every item qualifies, unequipped ones included, so an unequipped helmet still reaches
-        /// Apply and makes its dependents visible again.
+        /// While no helmet is worn every item qualifies, unequipped ones included, so an unequipped
+        /// helmet still reaches Apply and makes its dependents visible again. While one is worn, only
+        /// worn ones qualify, so an unequipped helmet earlier in item order cannot show them.
         /// </summary>
         protected override bool IsAffectingItemCandidate(ItemInfo item)
         {
-            return true;
+            var inventory = item.PlayerInfo.inventory;
+            return (item.IsEquipped && item.Visible) || !inventory.Items.Concat(new[] { inventory.hotItem }).Any(i =>
+                i != null && i.IsEquipped && i.Visible && i.StoreItem.customizationStyle == item.StoreItem.customizationStyle);
         }
     }
 }
