@@ -191,6 +191,12 @@ public class PlayerProfileUI : Photon.MonoBehaviour
             yield break;
         }
 
+        // A challenge that comes while this player is already taking up another is dropped.
+        if (_saloonManager.GetSaloonPlayer(PhotonNetwork.player).IsBusy())
+        {
+            yield break;
+        }
+
         InfoHolder.EnemyInfo = info;
 
         // Both players are marked busy before either loads the battle, so neither can be

@@ -79,7 +79,7 @@ public class SaloonManager : Photon.MonoBehaviour
 		}
 		else if(PhotonNetwork.connected)
 		{
-			// When not yet connected, OnJoinedRoom builds the players instead.
+			// When not yet connected, OnJoinedRoom builds the players and clears busy instead.
 			OnSavePlayerLevelInfoDone(true);
 		}
 	}
@@ -194,7 +194,8 @@ public class SaloonManager : Photon.MonoBehaviour
 
 	/// <summary>
 	/// Replaces the entry matched by name at the same index, keeping the order. It waits for the
-	/// spawn so that there is a body to destroy. Unknown names only flag a reposition.
+	/// spawn so that there is a body to destroy. Unknown names only flag a reposition; an entry that
+	/// a rebuild or a leave took out meanwhile only loses its late body.
 	/// </summary>
 	IEnumerator UpdatePlayerInfoCoroutine(PhotonPlayer player)
 	{
@@ -206,8 +207,10 @@ public class SaloonManager : Photon.MonoBehaviour
 
 			GameObject sPlayerGameObject = sPlayer.GetGameObject();
 			int playerIndex = players.IndexOf(sPlayer);
-			SaloonPlayer newPlayer = new SaloonPlayer(player);
 			Destroy(sPlayerGameObject);
+			if(playerIndex < 0)
+				yield break;
+			SaloonPlayer newPlayer = new SaloonPlayer(player);
 			players[playerIndex] = newPlayer;
 		}
 
@@ -244,7 +247,7 @@ public class SaloonManager : Photon.MonoBehaviour
 				int currentPlayer = GetNearestPlayerToPos(newCampos.z);
 				int toSlidePlayer = currentPlayer - (int)Mathf.Sign(delta.x);
 
-				if(toSlidePlayer >= 0 && toSlidePlayer < players.Count)
+				if(toSlidePlayer >= 0 && toSlidePlayer < players.Count && players[toSlidePlayer].GetTransform() != null)
 				{
 					Vector3 targetPlayerPos = players[toSlidePlayer].GetTransform().localPosition;
 					
@@ -333,13 +336,15 @@ public class SaloonManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns the first player within 1 unit on z, or 0 when none is.
+	/// Returns the first player within 1 unit on z, or 0 when none is. A body not spawned yet is
+	/// passed over.
 	/// </summary>
 	int GetNearestPlayerToPos(float pos)
 	{
 		for(int i = 0, iLen = players.Count; i < iLen; i++)
 		{
-			if(Mathf.Abs(pos - players[i].GetTransform().position.z) <= 1.0f)
+			Transform playerT = players[i].GetTransform();
+			if(playerT != null && Mathf.Abs(pos - playerT.position.z) <= 1.0f)
 				return i;
 		}
 
@@ -467,6 +472,7 @@ public class SaloonManager : Photon.MonoBehaviour
 		CloudConnect.DebugPhoton("Saloon Room joined");
 		GeneratePlayersObjects();
 		needPlayerReposition = true;
+		StartCoroutine(SetMyPlayerBusyCoroutine(false));
 	}
 
 	void OnLeftRoom()

@@ -16,8 +16,13 @@ namespace Tests
 	{
 		static string Label(string name) { return "NameLabel: " + name + "\\nLvl.1"; }
 
-		/// <summary>alice and bob in the Saloon, each seeing the other, bodies laid out.</summary>
 		static void TwoPlayers(Action<HostProcess, HostProcess> play)
+		{
+			TwoPlayers((alice, bob, server) => play(alice, bob));
+		}
+
+		/// <summary>alice and bob in the Saloon, each seeing the other, bodies laid out.</summary>
+		static void TwoPlayers(Action<HostProcess, HostProcess, StandInServer> play)
 		{
 			var server = new StandInServer();
 			var address = server.Start();
@@ -31,7 +36,7 @@ namespace Tests
 				alice.Until(Label("bob"));
 				bob.Until(Label("alice"));
 				alice.Run("wait 1.5");
-				play(alice, bob);
+				play(alice, bob, server);
 			}
 			server.Stop();
 		}
@@ -112,6 +117,30 @@ namespace Tests
 				alice.Run("click ChallengeButton");
 				alice.Until("scene: BattleScene");
 				bob.Until("scene: BattleScene");
+			});
+		}
+
+		/// <summary>bob back from Help: alice rebuilds his body, and until his profile comes (the backend
+		/// held here) he has none; swipes either way pass him over.</summary>
+		[Fact]
+		public void SwipesWhileTheOtherBodyIsRebuiltThrowNothing()
+		{
+			TwoPlayers((alice, bob, server) => {
+				alice.Run("drag -20");
+				alice.Run("wait 0.5");
+				bob.Run("click HelpButton");
+				bob.Until("scene: Options");
+				lock (server.Sync)
+				{
+					bob.Run("click CloseButton");
+					for (int i = 0; i < 40 && alice.Run("show").Contains(Label("bob")); i++)
+						alice.Run("wait 0.25");
+					Assert.DoesNotContain(Label("bob"), alice.Run("show"));
+					alice.Run("drag 20");
+					alice.Run("drag -20");
+					alice.Run("wait 0.25");
+					Assert.DoesNotContain("NullReferenceException", alice.Log);
+				}
 			});
 		}
 
