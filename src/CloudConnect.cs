@@ -237,6 +237,7 @@ public class CloudConnect : PhotonSingleton<CloudConnect> {
     }
 
     public void OnDisconnectedFromPhoton() {
+        state = State.OFFLINE;
         if (!UnitySingleton<SceneTraversal>.Instance.IsCurrentScene(Scenes.TutorialScene) &&
             !UnitySingleton<SceneTraversal>.Instance.IsCurrentScene(Scenes.OutOfAppOperationScene)) {
             ServerHelper.Server.LogOut();

@@ -91,20 +91,23 @@ public class FriendsListGUIManager : MonoBehaviour {
 		}
 		
 		/// <summary>
-		/// Online sorts first, InBattle next, Offline last. Entries with equal status compare as 0.
+		/// Online sorts first, InBattle next, Offline last. Statuses go by the sprite they show
+		/// (InSaloon as Online, Unknown as Offline), and entries that show the same one compare as 0.
 		/// </summary>
 		public static int CompareByStatus(FriendEntry e1, FriendEntry e2) {
-			if (e1.status == e2.status) {
+			if (e1.GetFriendStatusSpriteName() == e2.GetFriendStatusSpriteName()) {
 				return 0;
 			}
 			switch (e1.status) {
 			case PlayerStatus.Online:
+			case PlayerStatus.InSaloon:
 				return -1;
 			case PlayerStatus.InBattle:
-				if (e2.status == PlayerStatus.Online)
+				if (e2.status == PlayerStatus.Online || e2.status == PlayerStatus.InSaloon)
 					return 1;
 				return -1;
 			case PlayerStatus.Offline:
+			case PlayerStatus.Unknown:
 				return 1;
 			}
 			return 0;
@@ -437,7 +440,9 @@ public class FriendsListGUIManager : MonoBehaviour {
 		if(i != null){
 			GameObject btn = resultLabel;
 			btn.SetActive(true);
-			btn.GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "FetchLastPlayerFoundInfo"));
+			// The row keeps one handler however many searches find a player.
+			if (!btn.GetComponent<UIButton>().onClick.Exists(d => d.methodName == "FetchLastPlayerFoundInfo"))
+				btn.GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "FetchLastPlayerFoundInfo"));
 			var profile = new FriendEntry(i.Username) {IsSelected = true};
 			profile.FillFriendEntryGameObject(btn);
 		}

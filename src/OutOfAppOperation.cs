@@ -3,8 +3,8 @@ using BackendService;
 using UnityEngine;
 
 /// <summary>
-/// Runs an operation in its own scene with Photon disconnected. When it finishes, Photon reconnects
-/// and the previous scene is reloaded.
+/// Runs an operation in its own scene with Photon disconnected. When it finishes, Photon reconnects,
+/// the previous scene is reloaded and this object goes.
 /// </summary>
 public class OutOfAppOperation : MonoBehaviour
 {
@@ -41,6 +41,7 @@ public class OutOfAppOperation : MonoBehaviour
             op => { 
                 PhotonSingleton<CloudConnect>.Instance.Connect();
                 UnitySingleton<SceneTraversal>.Instance.LoadScene(UnitySingleton<SceneTraversal>.Instance.LastScene);
+                Destroy(gameObject);
             };
 
         innerOperation.OnDone += callback;

@@ -34,6 +34,8 @@ public class RewardsGiver
     private IEnumerator CheckingCoroutine()
     {
         shouldSavePlayerInfo = false;
+        notifications.Clear();
+        processedRewards.Clear();
         IAsyncOperation getRewardsOp = ServerHelper.RewardServer.GetRewards();
         yield return getRewardsOp;
         // A null or non-enumerable result ends the check with nothing applied or deleted.

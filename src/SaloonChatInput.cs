@@ -202,6 +202,15 @@ public class SaloonChatInput : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        // Start subscribes the first time; this puts back what OnDisable took away.
+        if (chat != null)
+        {
+            chat.OnMessageSubmitEvent += UpdateTextList;
+        }
+    }
+
     public void OnDisable()
     {
         if (chat != null)

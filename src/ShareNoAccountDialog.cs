@@ -5,8 +5,8 @@ using BackendService;
 public class ShareNoAccountDialog : MonoBehaviour {
 	
 	/// <summary>
-	/// Null until the player decides. False on cancel. True only after linking and the
-	/// social-account refresh have both finished.
+	/// Null until the player decides. False on cancel or a failed link. True only after linking
+	/// has succeeded and the social-account refresh has finished.
 	/// </summary>
 	public bool? IsApproved { get; private set; }
 	
@@ -92,6 +92,10 @@ public class ShareNoAccountDialog : MonoBehaviour {
 			NGUtils.SetEnabledForAllWidgets(transform, false);
 			var op = ServerHelper.Server.LinkCurrentUserToSocialAccount(socialAccount);
 			op.OnDone+= o =>{
+				if(o.OperationState != OperationState.Success){
+					IsApproved = false;
+					return;
+				}
 				//refresh social account list
 				var refresh = ServerHelper.Server.RefreshMySocialAccounts();
 				refresh.OnDone += refOp => {
