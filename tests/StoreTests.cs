@@ -105,51 +105,42 @@ namespace Tests
 			Assert.False(Shown(info, "Casual Shoes"));
 		}
 
-		/// <summary>A body belt left over with no belt-mounted item shown is dropped, and the worn power-up stays.</summary>
-		[Fact]
-		public void DroppingALeftoverBeltKeepsTheWornPowerUp()
+		/// <summary>The stored profile after the player, dressed by the outfit step, buys a power-up in the
+		/// Store and goes back, so the Store's fixer rules have run on the outfit.</summary>
+		static PlayerInfo AfterAPowerUpIsBought(string name, Action<Inventory> outfit)
 		{
 			var server = new StandInServer();
 			server.Start();
-			using (var player = InStore(server, "kim", 3, 1000, inventory => {
-				inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(60));
-				inventory.Equip(inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(73)), null);
-			}))
+			using (var player = InStore(server, name, 4, 1000, outfit))
 			{
 				player.Run("click OptionSelector/Next");
 				player.Run("click OptionSelector/Next");
 				player.Run("click 00026");
 				player.Run("click YellowBuy");
 				player.Run("click BackButton");
-				UntilUploaded(player, server, "kim", 880);
+				UntilUploaded(player, server, name, 880);
 			}
-			var info = Accounts.Profile(server, "kim");
+			var info = Accounts.Profile(server, name);
 			server.Stop();
-			Assert.False(info.inventory.HasItem(Store.GetInstance().FindStoreItem(60)));
-			Assert.Equal("Speed Boots", info.inventory.GetEquippedItem(StoreItemType.PowerUp)?.Name);
+			return info;
 		}
 
-		/// <summary>A worn hot helmet hides the hair, though a helmet that is not worn comes first in the inventory.</summary>
+		/// <summary>A body belt left over with no belt-mounted item shown is dropped, and the worn power-up
+		/// stays; a worn hot helmet hides the hair, though a helmet that is not worn comes first.</summary>
 		[Fact]
-		public void AWornHelmetHidesTheHairThoughAnUnwornOneComesFirst()
+		public void TheFixerDropsALeftoverBeltAndFollowsTheWornHelmet()
 		{
-			var server = new StandInServer();
-			server.Start();
-			using (var player = InStore(server, "gina", 4, 1000, inventory => {
+			var info = AfterAPowerUpIsBought("kim", inventory => {
+				inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(60));
+				inventory.Equip(inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(73)), null);
+			});
+			Assert.False(info.inventory.HasItem(Store.GetInstance().FindStoreItem(60)));
+			Assert.Equal("Speed Boots", info.inventory.GetEquippedItem(StoreItemType.PowerUp)?.Name);
+			info = AfterAPowerUpIsBought("gina", inventory => {
 				inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(85));
 				inventory.Equip(inventory.BuyItemYellowCoins(Store.GetInstance().FindStoreItem(100)), null);
 				inventory.hotItem.SetVisible(true, null);
-			}))
-			{
-				player.Run("click OptionSelector/Next");
-				player.Run("click OptionSelector/Next");
-				player.Run("click 00026");
-				player.Run("click YellowBuy");
-				player.Run("click BackButton");
-				UntilUploaded(player, server, "gina", 880);
-			}
-			var info = Accounts.Profile(server, "gina");
-			server.Stop();
+			});
 			Assert.False(Shown(info, "Short Hair"));
 		}
 
