@@ -44,9 +44,9 @@ public class RewardsGiver
         {
             yield break;
         }
-        // The copy is taken once no upload (such as the Store's deferred one) is in flight, so the
-        // rewards are added to the latest info.
-        while (InfoHolder.IsAlreadyUploading())
+        // The copy is taken once no upload is in flight or waiting (such as the Store's deferred
+        // one), so the rewards are added to the latest info.
+        while (InfoHolder.IsAlreadyUploading() || InfoHolder.PlayerInfoForDeferredUploading != null)
             yield return null;
         playerInfo = InfoHolder.GetPlayerInfoAsCopy();
         foreach (Reward reward in rewards)
