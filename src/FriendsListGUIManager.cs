@@ -441,8 +441,7 @@ public class FriendsListGUIManager : MonoBehaviour {
 			GameObject btn = resultLabel;
 			btn.SetActive(true);
 			// The row keeps one handler however many searches find a player.
-			if (!btn.GetComponent<UIButton>().onClick.Exists(d => d.methodName == "FetchLastPlayerFoundInfo"))
-				btn.GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "FetchLastPlayerFoundInfo"));
+			EventDelegate.Add(btn.GetComponent<UIButton>().onClick, FetchLastPlayerFoundInfo);
 			var profile = new FriendEntry(i.Username) {IsSelected = true};
 			profile.FillFriendEntryGameObject(btn);
 		}

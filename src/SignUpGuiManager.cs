@@ -221,8 +221,10 @@ public class SignUpGuiManager : MonoBehaviour
         }
         // A null ReturnValue from a lookup that did not fail means no user has this email.
         var userInfo = (UserInfo)obj.ReturnValue;
-        if (userInfo != null || obj.OperationState == OperationState.Fail)
-            showErrorMesg(userInfo != null ? "Email already found." : obj.Exception.Message);
+        if (userInfo != null)
+            showErrorMesg("Email already found.");
+        else if (obj.OperationState == OperationState.Fail)
+            showErrorMesg(obj.Exception.Message);
         else
             this.GoToChooseGenderPage();
         NGUtils.SetEnabledForAllWidgets(this.signupPage.transform, true);
