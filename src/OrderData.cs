@@ -1,9 +1,9 @@
 /// <summary>
 /// The data of a status subscription order (usr/sbSt): whose status, and whether to follow it.
 /// </summary>
-public class fm<TUser, TSubscribe>
+public class StatusSubscriptionData<TUser, TSubscribe>
 {
-	public fm(TUser un, TSubscribe sub)
+	public StatusSubscriptionData(TUser un, TSubscribe sub)
 	{
 		this.un = un;
 		this.sub = sub;
@@ -16,9 +16,9 @@ public class fm<TUser, TSubscribe>
 /// <summary>
 /// The data of a notifications page order (not/gtN): skip, take, and only the unseen ones.
 /// </summary>
-public class fr<TOffset, TCount, TUnseen>
+public class NotificationsPageData<TOffset, TCount, TUnseen>
 {
-	public fr(TOffset off, TCount cnt, TUnseen uns)
+	public NotificationsPageData(TOffset off, TCount cnt, TUnseen uns)
 	{
 		this.off = off;
 		this.cnt = cnt;
@@ -33,9 +33,9 @@ public class fr<TOffset, TCount, TUnseen>
 /// <summary>
 /// The data of a newer-notifications order (not/gtN): those after the given id, only unseen ones.
 /// </summary>
-public class fs<TNewerThan, TUnseen>
+public class NewerNotificationsData<TNewerThan, TUnseen>
 {
-	public fs(TNewerThan nt, TUnseen uns)
+	public NewerNotificationsData(TNewerThan nt, TUnseen uns)
 	{
 		this.nt = nt;
 		this.uns = uns;

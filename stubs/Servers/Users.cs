@@ -107,7 +107,7 @@ namespace Servers
 			return json;
 		}
 
-		/// <summary>d = fm&lt;user name, subscribe&gt;: {un, sub}. Answers that user's status text, or "NF".</summary>
+		/// <summary>d = StatusSubscriptionData&lt;user name, subscribe&gt;: {un, sub}. Answers that user's status text, or "NF".</summary>
 		static object Subscribe(OrderCall call)
 		{
 			var d = call.Data as JObject;

@@ -24,7 +24,7 @@ namespace BackendService.Implementation
 
         protected override IEnumerator MainRoutine()
         {
-            OrderSender sendOrderOp = new OrderSender(Service.Users, Command.UsersSubscribePlayerStatus, new fm<CaseInsensetiveString, bool>(username, isSubscribed));
+            OrderSender sendOrderOp = new OrderSender(Service.Users, Command.UsersSubscribePlayerStatus, new StatusSubscriptionData<CaseInsensetiveString, bool>(username, isSubscribed));
             yield return sendOrderOp;
             if (sendOrderOp.OperationState == OperationState.Fail)
             {

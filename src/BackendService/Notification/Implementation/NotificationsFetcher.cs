@@ -20,13 +20,13 @@ namespace BackendService.Notification.Implementation
         {
             // Packs offset, count and the unseen-only flag. By default only unseen notifications
             // are requested.
-            options = new fr<int, int, bool>(offset, count, onlyUnseen);
+            options = new NotificationsPageData<int, int, bool>(offset, count, onlyUnseen);
         }
 
         internal NotificationsFetcher(Notification newerThan, bool onlyUnseen = true)
         {
             // Packs the reference notification's ID and the unseen-only flag.
-            options = new fs<int, bool>(newerThan.ID, onlyUnseen);
+            options = new NewerNotificationsData<int, bool>(newerThan.ID, onlyUnseen);
         }
 
         public List<Notification> Notifications { get; private set; }
