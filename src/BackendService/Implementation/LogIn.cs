@@ -144,7 +144,7 @@ namespace BackendService.Implementation
         {
             ws = Server.ServerSingleton.WebSocket;
             // Three connection tries, waiting ServerHelper.LogInTryWait between them.
-            yield return ConnectWebSocket(3, ServerHelper.LogInTryWait);
+            yield return ConnectWebSocket(ServerHelper.LogInTries, ServerHelper.LogInTryWait);
 
             yield return SendAuthVars();
 
@@ -176,7 +176,7 @@ namespace BackendService.Implementation
         protected override IEnumerator MainRoutine()
         {
             ws = Server.ServerSingleton.WebSocket;
-            yield return ConnectWebSocket(5, ServerHelper.ReconnectWait);
+            yield return ConnectWebSocket(ServerHelper.MaxReconnects, ServerHelper.ReconnectWait);
 
             yield return SendAuthVars();
 

@@ -84,7 +84,7 @@ namespace BackendService.Implementation
         {
             var startTime = DateTime.Now;
 
-            while (Server.ServerSingleton.IsConnected && !doneExp() && (DateTime.Now - startTime).TotalMilliseconds < 3000)
+            while (Server.ServerSingleton.IsConnected && !doneExp() && (DateTime.Now - startTime).TotalMilliseconds < ServerHelper.OrderTimeoutMilliSeconds)
             {
                 yield return null;
             }

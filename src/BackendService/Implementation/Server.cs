@@ -70,7 +70,7 @@ namespace BackendService.Implementation {
 				DateTime lastPingTime = DateTime.Now;
 				while (!isPingerInterrupt && WebSocket != null && WebSocket.ReadyState == WebSocketState.Open) {
 					DateTime now = DateTime.Now;
-					if ((now - lastPingTime).TotalMilliseconds > 5000) {
+					if ((now - lastPingTime).TotalMilliseconds > ServerHelper.PingTimeoutMilliSeconds) {
 						lastPingTime = now;
 						WebSocket.Ping();
 					}

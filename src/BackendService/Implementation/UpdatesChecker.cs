@@ -30,7 +30,7 @@ namespace BackendService.Implementation
 		{
 			checkForUpdatesRequest = new Web.HttpRequestExecutor("https://www.backend.example/CheckForUpdates.php", new Dictionary<string, string>
             {
-                { "Version", 3.ToString() },
+                { "Version", ServerHelper.Version.ToString() },
             });
 
 			yield return checkForUpdatesRequest.Execute();

@@ -50,7 +50,7 @@ namespace BackendService.Notification.Implementation
         private void Start()
         {
             // The first load starts at offset 0 and requests 3 notifications.
-            NotificationsFetcher fetcher = new NotificationsFetcher(0, 3);
+            NotificationsFetcher fetcher = new NotificationsFetcher(0, ServerHelper.StartUpNotificationsCount);
             fetcher.OnDone += o =>
             {
                 if (fetcher.Notifications != null)
