@@ -441,8 +441,7 @@ namespace BackendService.Implementation {
 
 		#region Friendship
 		public IAsyncOperation FindUserByEmail(string email) {
-			var safeEmail = email;
-			return new UserProfileFetcher(null, safeEmail, true, false);
+			return new UserProfileFetcher(null, email, true, false);
 		}
 		public IAsyncOperation FindUserByUsername(string username) {
 			return new UserProfileFetcher(username, null, false, false);
@@ -506,8 +505,7 @@ namespace BackendService.Implementation {
 			if (SessionStatus != SessionStatus.LoggedIn) {
 				throw new InvalidOperationException("Can't link a Twitter account before logging in.");
 			}
-			var logInPassword1 = logInPassword;
-			return new SocialAccountLinker((SocialAccount)account, false, null, logInPassword1);
+			return new SocialAccountLinker((SocialAccount)account, false, null, logInPassword);
 		}
 		public IAsyncOperation ShareOnSocial(string text, byte[] image = null) {
 			return new SocialSharer(logInPassword, text, image);
