@@ -22,7 +22,7 @@ namespace BackendService.Implementation
 
         protected Operation()
         {
-            OperationState = global::BackendService.OperationState.NotStarted;
+            OperationState = OperationState.NotStarted;
             Server.ServerSingleton.AddOperation(this);
         }
 
@@ -56,29 +56,29 @@ namespace BackendService.Implementation
         {
             if (isCanceled)
                 throw new InvalidOperationException("Can't start an ICancelableAsyncOperation after cancel is called.");
-            if (OperationState != global::BackendService.OperationState.NotStarted)
+            if (OperationState != OperationState.NotStarted)
                 throw new InvalidOperationException("Operation Already Started.");
             coroutine = new ExtendedCoroutine(MainRoutine());
-            OperationState = global::BackendService.OperationState.Waiting;
+            OperationState = OperationState.Waiting;
             Server.ServerSingleton.StartCoroutine(coroutine);
         }
         public void Cancel()
         {
             // Only a running operation can be cancelled. The cancel ends it as Fail with an
             // "Operation Cancelled." exception.
-            if (OperationState != global::BackendService.OperationState.Waiting)
+            if (OperationState != OperationState.Waiting)
                 throw new InvalidOperationException("Can't cancel an Operation if it was not in Waiting Status.");
             
             isCanceled = true;
             coroutine.Stop();
-            FinalizeExecution(global::BackendService.OperationState.Fail, new Exception("Operation Cancelled."));
+            FinalizeExecution(OperationState.Fail, new Exception("Operation Cancelled."));
         }
 
         /// <summary>
         /// Listeners are notified only after state and exception are set and the operation is
         /// unregistered.
         /// </summary>
-        protected void FinalizeExecution(OperationState operationState = global::BackendService.OperationState.Success, Exception exception = null)
+        protected void FinalizeExecution(OperationState operationState = OperationState.Success, Exception exception = null)
         {
             coroutine.Stop();
             Server.ServerSingleton.RemoveOperation(this);

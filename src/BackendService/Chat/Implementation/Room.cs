@@ -12,7 +12,7 @@ namespace BackendService.Chat.Implementation
 
         public event Action<IRoom, int, Message> OnMessageReceived;
 
-        public System.Collections.ObjectModel.ReadOnlyCollection<Message> Messages
+        public ReadOnlyCollection<Message> Messages
         {
             get { throw new NotImplementedException(); }
         }

@@ -15,7 +15,7 @@ namespace BackendService.Notification.Implementation
     public class NotificationServer : SingletonBehaviour<NotificationServer, NotificationServerAPI>, IService, NotificationServerAPI
     {
         #region Constructor
-        private List<global::BackendService.Notification.Notification> notifications;
+        private List<Notification> notifications;
 
         public NotificationServer()
         {
@@ -37,7 +37,7 @@ namespace BackendService.Notification.Implementation
                 DestroyImmediate(gameObject);
                 return;
             }
-            notifications = new List<global::BackendService.Notification.Notification>();
+            notifications = new List<Notification>();
         }
 
         protected override void OnDestroy()
@@ -55,7 +55,7 @@ namespace BackendService.Notification.Implementation
             {
                 if (fetcher.Notifications != null)
                 {
-                    foreach (global::BackendService.Notification.Notification notification in fetcher.Notifications)
+                    foreach (Notification notification in fetcher.Notifications)
                     {
                         AddNotification(notification);
                     }
@@ -65,7 +65,7 @@ namespace BackendService.Notification.Implementation
         }
         #endregion
 
-        public System.Collections.ObjectModel.ReadOnlyCollection<Notification> Notifications
+        public ReadOnlyCollection<Notification> Notifications
         {
             get
             {
@@ -84,7 +84,7 @@ namespace BackendService.Notification.Implementation
             {
                 if (fetcher.Notifications != null)
                 {
-                    foreach (global::BackendService.Notification.Notification notification in fetcher.Notifications)
+                    foreach (Notification notification in fetcher.Notifications)
                     {
                         AddNotification(notification);
                     }
@@ -94,7 +94,7 @@ namespace BackendService.Notification.Implementation
         }
 
         #region Implementation
-        private void AddNotification(global::BackendService.Notification.Notification n)
+        private void AddNotification(Notification n)
         {
             // Null comes from a failed parse of a pushed notification and is ignored.
             if (n == null)
@@ -104,7 +104,7 @@ namespace BackendService.Notification.Implementation
 
             // A match under the comparer counts as already present, so duplicates are dropped
             // without an event.
-            int index = notifications.BinarySearch(n, global::BackendService.Notification.Notification.Comparer);
+            int index = notifications.BinarySearch(n, Notification.Comparer);
             if (index >= 0)
             {
                 return;
@@ -125,14 +125,14 @@ namespace BackendService.Notification.Implementation
             }
         }
 
-        private void FetchNewerNotifications(global::BackendService.Notification.Notification newerThan)
+        private void FetchNewerNotifications(Notification newerThan)
         {
             NotificationsFetcher fetcher = new NotificationsFetcher(newerThan);
             fetcher.OnDone += o =>
             {
                 if (fetcher.Notifications != null)
                 {
-                    foreach (global::BackendService.Notification.Notification notification in fetcher.Notifications)
+                    foreach (Notification notification in fetcher.Notifications)
                     {
                         AddNotification(notification);
                     }
@@ -147,14 +147,14 @@ namespace BackendService.Notification.Implementation
         /// Returned unstarted. The new notification reaches the list only when the server pushes it
         /// back.
         /// </summary>
-        public IAsyncOperation AddNewNotification(global::BackendService.Notification.Notification notification)
+        public IAsyncOperation AddNewNotification(Notification notification)
         {
             return new NotificationSaver(notification);
         }
         /// <summary>
         /// Returned unstarted. Removal happens when the server's seen-changed push arrives.
         /// </summary>
-        public IAsyncOperation MarkAsSeen(global::BackendService.Notification.Notification notification)
+        public IAsyncOperation MarkAsSeen(Notification notification)
         {
             return new SetSeenOperation(notification);
         }
@@ -166,10 +166,10 @@ namespace BackendService.Notification.Implementation
             switch (order.Command)
             {
                 case Command.NotificationsNotificationBeenCreated:
-                    AddNotification(global::BackendService.Notification.Notification.FromJsonObject(order.Data));
+                    AddNotification(Notification.FromJsonObject(order.Data));
                     break;
                 case Command.NotificationsSeenBeenChanged:
-                    global::BackendService.Notification.Notification incomingNot = global::BackendService.Notification.Notification.FromJsonObject(order.Data);
+                    Notification incomingNot = Notification.FromJsonObject(order.Data);
                     // Only a change to seen matters. A change back to unseen is ignored.
                     if (incomingNot == null || incomingNot.Seen == false)
                     {
