@@ -28,7 +28,7 @@ public class Weapon : MonoBehaviour
     public AudioClip reloading;
 
 
-    protected BattlePlayerController p;
+    protected BattlePlayerController _player;
     protected Crosshair crosshair;
 
     protected float nextFireTime;
@@ -63,13 +63,13 @@ public class Weapon : MonoBehaviour
     public bool IsLocal
     {
         // Throws until player is assigned.
-        get { return p.photonView.isMine; }
+        get { return _player.photonView.isMine; }
     }
 
     public BattlePlayerController player
     {
-        get { return p; }
-        set { p = value; }
+        get { return _player; }
+        set { _player = value; }
     }
 
     public int CurrentBulletCount
