@@ -590,18 +590,18 @@ public class BattlePlayerController : Photon.MonoBehaviour
 
                 if (isActionKeyDown)
                 {
-                    string muzzleHitEventCallback = string.Empty;
+                    string bodyPart = string.Empty;
                     float timeToWait = 0;
 
-                    // A non-empty muzzleHitEventCallback is a body part name. Damage goes to the
+                    // A non-empty bodyPart names the part hit. Damage goes to the
                     // enemy's controller here on the shooting client, with timeToWait as its stun
                     // time.
-                    isShooting = weapon.Shoot(ref muzzleHitEventCallback, ref timeToWait);
+                    isShooting = weapon.Shoot(ref bodyPart, ref timeToWait);
 
-                    if (muzzleHitEventCallback != string.Empty)
+                    if (bodyPart != string.Empty)
                     {
                         EnemyController.RecieveShot(
-                            muzzleHitEventCallback,
+                            bodyPart,
                             weapon.power,
                             timeToWait
                             );
@@ -611,7 +611,7 @@ public class BattlePlayerController : Photon.MonoBehaviour
                     {
                         // Callbacks client methods
                         if (!PhotonNetwork.offlineMode)
-                            photonView.RPC("SetBulletDistination", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer, BulletDistination, muzzleHitEventCallback);
+                            photonView.RPC("SetBulletDistination", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer, BulletDistination, bodyPart);
 
                         // Update local animation
                         animator.SetBool(AnimatorHashes.Shoot, isShooting);
@@ -619,20 +619,20 @@ public class BattlePlayerController : Photon.MonoBehaviour
                     else
                         animator.SetBool(AnimatorHashes.Shoot, false);
 
-                    muzzleHitEventCallback = string.Empty;
+                    bodyPart = string.Empty;
                     timeToWait = 0;
                 }
                 else animator.SetBool(AnimatorHashes.Shoot, false);
 
-                int hashName2 = animator.GetAnimatorTransitionInfo(0).nameHash;
-                if (hashName2 == AnimatorHashes.RunShootingTransition)
+                int transitionHash = animator.GetAnimatorTransitionInfo(0).nameHash;
+                if (transitionHash == AnimatorHashes.RunShootingTransition)
                 {
                     // Jumping straight into the target state at the same normalized time, plus
                     // this frame's deltaTime, keeps the stride in phase instead of blending the
                     // two clips.
                     animator.Play(AnimatorHashes.BaseWalksAndRunsShooting, 0, presentNormalizedTime + Time.deltaTime);
                 }
-                else if (hashName2 == AnimatorHashes.ShootingRunTransition)
+                else if (transitionHash == AnimatorHashes.ShootingRunTransition)
                 {
                     animator.Play(AnimatorHashes.BaseWalksAndRuns, 0, presentNormalizedTime + Time.deltaTime);
                 }
@@ -683,14 +683,14 @@ public class BattlePlayerController : Photon.MonoBehaviour
 
             if (isActionKeyDown && !isReloadState)
             {
-                string muzzleHitEventCallback = string.Empty;
+                string bodyPart = string.Empty;
                 float timeToWait = 0;
-                isShooting = weapon.Shoot(ref muzzleHitEventCallback, ref timeToWait);
+                isShooting = weapon.Shoot(ref bodyPart, ref timeToWait);
 
-                if (muzzleHitEventCallback != string.Empty)
+                if (bodyPart != string.Empty)
                 {
                     EnemyController.RecieveShot(
-                        muzzleHitEventCallback,
+                        bodyPart,
                         weapon.power,
                         timeToWait
                         );
@@ -699,12 +699,12 @@ public class BattlePlayerController : Photon.MonoBehaviour
                 if (isShooting)
                 {
                     if(!PhotonNetwork.offlineMode)
-                    photonView.RPC("SetBulletDistination", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer, BulletDistination, muzzleHitEventCallback);
+                    photonView.RPC("SetBulletDistination", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer, BulletDistination, bodyPart);
                     animator.SetBool(AnimatorHashes.ShootFromStandPos, isShooting);
                 }
 
 
-                muzzleHitEventCallback = string.Empty;
+                bodyPart = string.Empty;
                 timeToWait = 0;
             }
             else
