@@ -19,14 +19,14 @@ public class HealthManager : Photon.MonoBehaviour
         _maxHealth = HP;
     }
 
-    public virtual void GetShot(BodyTriggers state, float weaponPower, float randomFactor, float stunTime = 0f)
+    public virtual void GetShot(BodyTriggers bodyPart, float weaponPower, float randomFactor, float stunTime = 0f)
     {
-        if(state== BodyTriggers.Head)
+        if(bodyPart== BodyTriggers.Head)
         {
             Headshots++;
         }
 
-        GetShotBehaviour(state, weaponPower, randomFactor);
+        GetShotBehaviour(bodyPart, weaponPower, randomFactor);
 
         if (stunTime > 0)
         {
@@ -36,14 +36,14 @@ public class HealthManager : Photon.MonoBehaviour
         if (!PhotonNetwork.offlineMode)
         {
             photonView.RPC("OnRpcRecieveShot", PhotonSingleton<BattleManager>.Instance.EnemyPhotonPlayer,
-                (byte)state, weaponPower, randomFactor, stunTime);
+                (byte)bodyPart, weaponPower, randomFactor, stunTime);
         }
     }
 
     [RPC]
-    private void OnRpcRecieveShot(byte state, float weaponPower, float randomFactor, float stunTime)
+    private void OnRpcRecieveShot(byte bodyPart, float weaponPower, float randomFactor, float stunTime)
     {
-        GetShotBehaviour((BodyTriggers)state, weaponPower, randomFactor);
+        GetShotBehaviour((BodyTriggers)bodyPart, weaponPower, randomFactor);
 
         if (stunTime > 0)
         {
@@ -51,11 +51,11 @@ public class HealthManager : Photon.MonoBehaviour
         }
     }
 
-    private void GetShotBehaviour(BodyTriggers state, float weaponPower, float randomFactor)
+    private void GetShotBehaviour(BodyTriggers bodyPart, float weaponPower, float randomFactor)
     {
         float damageMultiplier = BodyDamageMultiplier;
 
-        switch (state)
+        switch (bodyPart)
         {
             case BodyTriggers.Head:
                 damageMultiplier = HeadDamageMultiplier;
