@@ -247,14 +247,14 @@ public class RocketLauncher : Weapon
             {
                 Invoke("PlayReloadingSound", 0.35f);
 
-                // Clamped to capacity. With 1 left, 2 added, bonus 3 and capacity 4, b is 6 and
+                // Clamped to capacity. With 1 left, 2 added, bonus 3 and capacity 4, the sum is 6 and
                 // becomes 4. Only the owner stores it, but every copy plays the sound and returns
                 // true.
-                var b = CurrentBulletCount + bullets + bulletsReloadingBonus;
+                var newCount = CurrentBulletCount + bullets + bulletsReloadingBonus;
 
                 if (player.photonView.isMine)
                 {
-                    CurrentBulletCount = b > clipCapacity ? clipCapacity : b;
+                    CurrentBulletCount = newCount > clipCapacity ? clipCapacity : newCount;
                     BattleGuiManager.Instance.UpdateAmmosNumber(CurrentBulletCount);
                 }
                 
