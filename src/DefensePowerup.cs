@@ -11,7 +11,7 @@ public class DefensePowerup : Powerup
         
     }
 
-    public void SetPowerupAttributes(float headMultiplier, float bodyMultiplier, PowerupTypes t)
+    public void SetPowerupAttributes(float headMultiplier, float bodyMultiplier, PowerupTypes powerupType)
     {
         // A negative argument keeps the default, e.g. (-1, 0.6) gives head 1.5 and body 0.6.
         if (headMultiplier >= 0)
@@ -21,6 +21,6 @@ public class DefensePowerup : Powerup
 
         // The factor is always reset to 1, whatever was set before.
         PowerupFactor = 1f;
-        type = t;
+        type = powerupType;
     }
 }

@@ -14,11 +14,11 @@ public class SpeedPowerup : Powerup
     {
     }
 
-    public void SetPowerupAttributes(float sRatio, float rRatio, float pFactor, PowerupTypes t)
+    public void SetPowerupAttributes(float sRatio, float rRatio, float pFactor, PowerupTypes powerupType)
     {
         speedRatio = sRatio;
         recoilRatio = rRatio;
         PowerupFactor = pFactor;
-        type = t;
+        type = powerupType;
     }
 }

@@ -10,9 +10,9 @@ public class WeaponPowerup : Powerup
     /// <summary>
     /// PowerupsPouch passes factor 2 and PowerupTypes.WeaponPowerup.
     /// </summary>
-    public void SetPowerupAttributes(float pFactor, PowerupTypes t)
+    public void SetPowerupAttributes(float pFactor, PowerupTypes powerupType)
     {
         PowerupFactor = pFactor;
-        type = t;
+        type = powerupType;
     }
 }
