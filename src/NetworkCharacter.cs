@@ -58,8 +58,8 @@ public class NetworkCharacter : Photon.MonoBehaviour {
                 myTransform.position = new Vector3(Mathf.Lerp(myTransform.position.x, correctPlayerXPos, Time.deltaTime * 5),
                                               myTransform.position.y, myTransform.position.z);
 
-                battlePlayerController.UpperTilt = Mathf.LerpAngle(battlePlayerController.UpperTilt, (float)correctUpperTilt, Time.deltaTime * 5);
-                battlePlayerController.BendAngle = Mathf.LerpAngle(battlePlayerController.BendAngle, (float)correctBendAngle, Time.deltaTime * 5);
+                battlePlayerController.UpperTilt = Mathf.LerpAngle(battlePlayerController.UpperTilt, correctUpperTilt, Time.deltaTime * 5);
+                battlePlayerController.BendAngle = Mathf.LerpAngle(battlePlayerController.BendAngle, correctBendAngle, Time.deltaTime * 5);
                 battlePlayerController.Speed = Mathf.Lerp(battlePlayerController.Speed, correctSpeed, Time.deltaTime * 5);
             }
         }
