@@ -20,7 +20,6 @@ public static class CustomizationStyleExtensions
             dash_index--;
         string style_name = dname.Substring(0, dash_index + 1) + "Style";
 
-        var gender = EnumDesc<CustomizationStyle>.GetValueOrDefault(style_name);
-        return gender;
+        return EnumDesc<CustomizationStyle>.GetValueOrDefault(style_name);
     }
 }
