@@ -67,8 +67,8 @@ namespace PlayerInfoFixer
 
         protected override void Apply(ItemInfo affectingStoreItem, ItemInfo dependentStoreItem, GameObject instanceBody)
         {
-            string streName = GetStoreItemCorrectMeshName(affectingStoreItem.StoreItem, dependentStoreItem.StoreItem);
-            dependentStoreItem.SetActiveMesh(streName);
+            string meshName = GetStoreItemCorrectMeshName(affectingStoreItem.StoreItem, dependentStoreItem.StoreItem);
+            dependentStoreItem.SetActiveMesh(meshName);
         }
 
         protected override List<Fact> GetFacts()
