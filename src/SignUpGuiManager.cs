@@ -48,30 +48,30 @@ public class SignUpGuiManager : MonoBehaviour
 
 	private string validateInput()
 	{
-		string value	= this.Email.value.Trim();
-		string value2	= this.Password.value.Trim();
+		string email	= this.Email.value.Trim();
+		string password	= this.Password.value.Trim();
 		// Placeholder text counts as empty.
-		if (string.IsNullOrEmpty(value) || value.Contains("insert email here"))
+		if (string.IsNullOrEmpty(email) || email.Contains("insert email here"))
 		{
 			return "MISSING EMAIL";
 		}
-		if (!EmailValidator.IsValidEmail(value))
+		if (!EmailValidator.IsValidEmail(email))
 		{
 			return "INVALID EMAIL";
 		}
-		if (string.IsNullOrEmpty(value2) || value2.Contains("insert password"))
+		if (string.IsNullOrEmpty(password) || password.Contains("insert password"))
 		{
 			return "MISSING PASSWORD";
 		}
 		// At least 6 characters after trimming, so " abc12 " fails at 5.
-		if (value2.Length < 6)
+		if (password.Length < 6)
 		{
 			return "PASSWORD TOO SHORT";
 		}
 
         // A null return only means "no error yet"; the move to the gender page happens in the
         // email lookup's callback.
-        SearchForEmail(value);
+        SearchForEmail(email);
 
 		return null;
 	}
