@@ -179,13 +179,13 @@ public class SignUpGuiManager : MonoBehaviour
 		this.confirmSignUpInfoBtn.SetActive(false);
 		this.submitBtn2.SetActive(false);
 		this.errorMessage.SetActive(true);
-		UILabel componentInChildren = this.errorMessage.GetComponentInChildren<UILabel>();
+		UILabel label = this.errorMessage.GetComponentInChildren<UILabel>();
 		// The label size is saved and restored so new text cannot resize it.
-		int width = componentInChildren.width;
-		int height = componentInChildren.height;
-		componentInChildren.text = caption;
-		componentInChildren.width = width;
-		componentInChildren.height = height;
+		int width = label.width;
+		int height = label.height;
+		label.text = caption;
+		label.width = width;
+		label.height = height;
 		base.StartCoroutine(this.deactivateErrorMsg());
 	}
 
