@@ -197,11 +197,11 @@ public class SignUpGuiManager : MonoBehaviour
 	public void OnSubmitSignUpInfo()
 	{
 		NGUtils.SetEnabledForAllWidgets(this.signupPage.transform, false);
-		string text = this.validateInput();
+		string error = this.validateInput();
 		this.confirmSignUpInfoBtn.SetActive(false);
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(error))
 		{
-		    this.showErrorMesg(text);
+		    this.showErrorMesg(error);
             NGUtils.SetEnabledForAllWidgets(this.signupPage.transform, true);
 		}
 	}
