@@ -131,7 +131,7 @@ public class SignUpGuiManager : MonoBehaviour
 	private void signUpOperation_OnDone(IAsyncOperation signUpRequest)
 	{
 		string signUpResult = string.Empty;
-		bool failReason = false;
+		bool failed = false;
 		switch (signUpRequest.OperationState)
 		{
             case OperationState.Success:
@@ -140,14 +140,14 @@ public class SignUpGuiManager : MonoBehaviour
 			break;
             case OperationState.Fail:
 			signUpResult = "Fail";
-			failReason = true;
+			failed = true;
 			break;
 		}
 		// Stops a pending Retry caption so it cannot overwrite this result. StopCoroutine by name
 		// only stops coroutines started by name, hence the string form.
 		base.StopCoroutine("OnRetryCaption");
 		this.submitBtn2.GetComponentInChildren<UILabel>().text = signUpResult;
-		if (failReason)
+		if (failed)
 		{
 			base.StartCoroutine("OnRetryCaption");
 		}
