@@ -40,9 +40,9 @@ public class PrivateChatWrapper : MonoBehaviour
 		this.PlayerNameLabel.gameObject.SetActive(false);
 	}
 
-	private void OnNewPrivateChat(IRoom arg)
+	private void OnNewPrivateChat(IRoom room)
 	{
-		IPrivateRoom privateRoom = arg as IPrivateRoom;
+		IPrivateRoom privateRoom = room as IPrivateRoom;
 		if (privateRoom == null)
 		{
 			// Every subscribed room must be private; any other kind throws here, inside the chat
@@ -54,24 +54,22 @@ public class PrivateChatWrapper : MonoBehaviour
 
 	private void OnSystemMessageReceived(IRoom sender, int index, Message msg)
 	{
-		// Ordinal prefix match, so the header must open the message byte for byte; this literal
-		// has to equal ChallengeInviteHeader.
-		if (msg.MessageContent.StartsWith("SSBjaGFsbGVuZ2UgeW91IQ==\n", StringComparison.Ordinal))
+		// Ordinal prefix match, so the header must open the message byte for byte.
+		if (msg.MessageContent.StartsWith(ChallengeInviteHeader, StringComparison.Ordinal))
 		{
 			Nullable<DateTime> sentAt = msg.SentAt;
-			Nullable<TimeSpan> nullable;
+			Nullable<TimeSpan> age;
 			// A message without SentAt never raises a challenge event.
 			if (!sentAt.HasValue)
 			{
-				nullable = null;
+				age = null;
 			}
 			else
 			{
-				nullable = new TimeSpan?(DateTime.Now - sentAt.Value);
+				age = DateTime.Now - sentAt.Value;
 			}
-			Nullable<TimeSpan> nullable2 = nullable;
-			if (nullable2.HasValue && 
-                nullable2.Value < PrivateChatWrapper.ChallengeTimeout && 
+			if (age.HasValue && 
+                age.Value < PrivateChatWrapper.ChallengeTimeout && 
                 msg.FromUsername != ServerHelper.Server.CurrentUserInfo.Username && 
                 this.OnChallengeInvite != null)
 			{
@@ -83,27 +81,26 @@ public class PrivateChatWrapper : MonoBehaviour
 		}
 		// The invite block has already rewritten the content, so one message cannot match both
 		// headers.
-		if (msg.MessageContent.StartsWith("SSBhY2NlcHQgY2hhbGxlbmdlIQ==\n", StringComparison.Ordinal))
+		if (msg.MessageContent.StartsWith(ChallengeAcceptHeader, StringComparison.Ordinal))
 		{
-			Nullable<DateTime> sentAt2 = msg.SentAt;
-			Nullable<TimeSpan> nullable3;
-			if (!sentAt2.HasValue)
+			Nullable<DateTime> sentAt = msg.SentAt;
+			Nullable<TimeSpan> age;
+			if (!sentAt.HasValue)
 			{
-				nullable3 = null;
+				age = null;
 			}
 			else
 			{
-				nullable3 = new TimeSpan?(DateTime.Now - sentAt2.Value);
+				age = DateTime.Now - sentAt.Value;
 			}
-			Nullable<TimeSpan> nullable4 = nullable3;
-			if (nullable4.HasValue && 
-                nullable4.Value < PrivateChatWrapper.ChallengeTimeout && 
+			if (age.HasValue && 
+                age.Value < PrivateChatWrapper.ChallengeTimeout && 
                 msg.FromUsername != ServerHelper.Server.CurrentUserInfo.Username && 
                 this.OnChallengeAccepted != null)
 			{
 				// Everything after the header is the room name; header plus "ann_bob" passes
 				// "ann_bob".
-				this.OnChallengeAccepted(msg, msg.MessageContent.Substring("SSBhY2NlcHQgY2hhbGxlbmdlIQ==\n".Length));
+				this.OnChallengeAccepted(msg, msg.MessageContent.Substring(ChallengeAcceptHeader.Length));
 			}
 			msg.MessageContent = "I accept challenge";
 		}
@@ -211,11 +208,11 @@ public class PrivateChatWrapper : MonoBehaviour
 
 	public void SendChallengeInvite()
 	{
-		this.SendChatMessage("SSBjaGFsbGVuZ2UgeW91IQ==\n");
+		this.SendChatMessage(ChallengeInviteHeader);
 	}
 
 	public void SendChallengeAccept(string roomName)
 	{
-		this.SendChatMessage("SSBhY2NlcHQgY2hhbGxlbmdlIQ==\n" + roomName);
+		this.SendChatMessage(ChallengeAcceptHeader + roomName);
 	}
 }
