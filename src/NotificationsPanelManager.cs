@@ -54,10 +54,10 @@ public class NotificationsPanelManager : UnitySingleton<NotificationsPanelManage
     private static ValueComparer<BackendService.Notification.Notification> NotificationContentComparer = new ValueComparer
         <BackendService.Notification.Notification>(
             n => n.At.Value.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'"),
-            n0 => n0.Type,
-            n2 => n2.OtherUsername,
-            n3 => n3.RewardNotificationText,
-            n4 => n4.StoreItemName);
+            n => n.Type,
+            n => n.OtherUsername,
+            n => n.RewardNotificationText,
+            n => n.StoreItemName);
 
 
     public bool IsOpen
@@ -127,8 +127,7 @@ public class NotificationsPanelManager : UnitySingleton<NotificationsPanelManage
     private bool FindRealNotificationChange()
     {
         var newIDs = Notifications.Where(n => n.ID == 0);
-        var res = ServerHelper.NotificationServer.Notifications.Except(Notifications,NotificationIDComparer).Except(newIDs,NotificationContentComparer).Any(n => !n.Seen);
-        return res;
+        return ServerHelper.NotificationServer.Notifications.Except(Notifications,NotificationIDComparer).Except(newIDs,NotificationContentComparer).Any(n => !n.Seen);
 
     }
 
@@ -348,7 +347,7 @@ public class NotificationsPanelManager : UnitySingleton<NotificationsPanelManage
 
         int notIndex = int.Parse(notName);
 
-        global::BackendService.Notification.Notification notification = Notifications[notIndex];
+        BackendService.Notification.Notification notification = Notifications[notIndex];
 
         saloonManager.SetMyPlayerBusy(true);
 
