@@ -141,10 +141,9 @@ public class FriendsListGUIManager : MonoBehaviour {
 		}
 	}
 	
-	void OnFetchPlayerInfoDone(PlayerInfo fecthedInfo) {
-		if(fecthedInfo != null){
-			var info = fecthedInfo;
-			CreateFriendProfile(info);
+	void OnFetchPlayerInfoDone(PlayerInfo fetchedInfo) {
+		if(fetchedInfo != null){
+			CreateFriendProfile(fetchedInfo);
 		}
 		isFetching = false;
 	}
@@ -229,16 +228,16 @@ public class FriendsListGUIManager : MonoBehaviour {
 	
 	System.Collections.IEnumerator SetupFriendsListPanel() {
 		ClearFriendsList();
-		foreach (FriendEntry fe in friends) {
+		foreach (FriendEntry friend in friends) {
 			//create a game object contains label of friend name only
-			GameObject flp = Instantiate(friendLabelPrefab) as GameObject;
-			flp.transform.name = "FriendEntry";
-			flp.transform.parent = grid.transform;
-			flp.transform.localPosition = Vector3.zero;
-			flp.transform.localScale = Vector3.one;
-			flp.GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "OnFriendTapped"));
-			flp.GetComponent<UIDragPanelContents>().draggablePanel = grid.transform.parent.GetComponent<UIDraggablePanel>();
-			fe.FillFriendEntryGameObject(flp);
+			GameObject friendEntry = Instantiate(friendLabelPrefab) as GameObject;
+			friendEntry.transform.name = "FriendEntry";
+			friendEntry.transform.parent = grid.transform;
+			friendEntry.transform.localPosition = Vector3.zero;
+			friendEntry.transform.localScale = Vector3.one;
+			friendEntry.GetComponent<UIButton>().onClick.Add(new EventDelegate(this, "OnFriendTapped"));
+			friendEntry.GetComponent<UIDragPanelContents>().draggablePanel = grid.transform.parent.GetComponent<UIDraggablePanel>();
+			friend.FillFriendEntryGameObject(friendEntry);
 		}
 		// Waiting until the end of the frame lets the rows destroyed above disappear first, so the
 		// grid positions only the new rows.
@@ -324,8 +323,7 @@ public class FriendsListGUIManager : MonoBehaviour {
 	
 	
 	public void InviteByEmail (){
-		string mail = emailInput.value;
-		sendMail.MailTo = mail;
+		sendMail.MailTo = emailInput.value;
 		sendMail.Send();
 		mailResponse.text = "Please Wait ...";
 	}
@@ -385,21 +383,21 @@ public class FriendsListGUIManager : MonoBehaviour {
 			waitIndicator.text = "You can't search yourself...";
 			return;
 		}
-		IAsyncOperation _op;
+		IAsyncOperation op;
 		// Input containing "@" is searched as an e-mail address. Empty input returns without
 		// searching, leaving the previous result hidden.
 		if (!string.IsNullOrEmpty(username) && !username.Contains("@")) {
-			_op = ServerHelper.Server.FindUserByUsername(username);
-			_op.OnDone += OnSearchDone;
+			op = ServerHelper.Server.FindUserByUsername(username);
+			op.OnDone += OnSearchDone;
 		} else if (!string.IsNullOrEmpty(username)) {
-			_op = ServerHelper.Server.FindUserByEmail(username);
-			_op.OnDone += OnSearchDone;
+			op = ServerHelper.Server.FindUserByEmail(username);
+			op.OnDone += OnSearchDone;
 		} else {
 			return;
 		}
 		
 		waitIndicator.text = "Please Wait While Searching For " + username + "...";
-		_op.Start();
+		op.Start();
 	}
 	
 	private void FetchLastPlayerFoundInfo () {
@@ -415,8 +413,7 @@ public class FriendsListGUIManager : MonoBehaviour {
 	
 	private void CreateLastPlayerFoundProfile(PlayerInfo fetchedInfo){
 		if(fetchedInfo != null){
-			PlayerInfo info = fetchedInfo;
-			CreateFriendProfile(info, false);
+			CreateFriendProfile(fetchedInfo, false);
 		} else {
 			waitIndicator.text = "Sorry Player Data Couldn't be Downloaded, Try Again.";
 		}
@@ -435,14 +432,14 @@ public class FriendsListGUIManager : MonoBehaviour {
 			waitIndicator.text = "Couldn't search for user";
 		}
 		
-		UserInfo i = (UserInfo) operation.ReturnValue;
-		lastPlayerFound = i;
-		if(i != null){
+		UserInfo found = (UserInfo) operation.ReturnValue;
+		lastPlayerFound = found;
+		if(found != null){
 			GameObject btn = resultLabel;
 			btn.SetActive(true);
 			// The row keeps one handler however many searches find a player.
 			EventDelegate.Add(btn.GetComponent<UIButton>().onClick, FetchLastPlayerFoundInfo);
-			var profile = new FriendEntry(i.Username) {IsSelected = true};
+			var profile = new FriendEntry(found.Username) {IsSelected = true};
 			profile.FillFriendEntryGameObject(btn);
 		}
 	}
