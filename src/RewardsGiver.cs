@@ -70,7 +70,7 @@ public class RewardsGiver
         }
     }
 
-    private IEnumerator SavePlayerInfo(PlayerInfo plauerInfo)
+    private IEnumerator SavePlayerInfo(PlayerInfo playerInfo)
     {
         IAsyncOperation saveOp = InfoHolder.UploadPlayerInfo(playerInfo, delegate { });
         yield return saveOp;
