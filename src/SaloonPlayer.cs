@@ -140,10 +140,10 @@ public class SaloonPlayer
 
 	public void SetBusy(bool state)
 	{
-		ExitGames.Client.Photon.Hashtable tmp = new ExitGames.Client.Photon.Hashtable();
-		tmp.Add("isBusy", state);
+		ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
+		properties.Add("isBusy", state);
 		// Sends only this key; Photon merges it into the player's existing properties.
-		photonPlayer.SetCustomProperties(tmp);
+		photonPlayer.SetCustomProperties(properties);
 	}
 
 	public string GetPlayerName()
