@@ -144,14 +144,14 @@ public class SaloonChatInput : MonoBehaviour
 
     public void UpdateTextList(string sender,string messageContent,bool privateMsg,int index)
     {
-        string MessageContentWDecos = FormatMessage(sender, messageContent);
+        string formattedMessage = FormatMessage(sender, messageContent);
 
         UISortedTextList textList = privateMsg ? this.prTextList : this.puTextList;
 
         if (index == -1)
-            textList.Add(MessageContentWDecos);
+            textList.Add(formattedMessage);
         else
-            textList.Insert(textList.ParagraphCount - index, MessageContentWDecos);
+            textList.Insert(textList.ParagraphCount - index, formattedMessage);
 
         if (!this.IsChatOn)
         {
