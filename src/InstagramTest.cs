@@ -99,7 +99,7 @@ public class InstagramTest : MonoBehaviour
                         userChosenName = instagramAccount.SocialUsername;
                     }
                     GUILayout.Label("Welcome " + userChosenName);
-                    OnGUI2();
+                    SignUpOrLogInGUI();
                     break;
                 // op is kept on failure, so this message stays and no new sign-in is offered.
                 case OperationState.Fail:
@@ -108,7 +108,7 @@ public class InstagramTest : MonoBehaviour
             }
         }
     }
-    void OnGUI2()
+    void SignUpOrLogInGUI()
     {
         // An account not ready to log in must first be signed up under the chosen nickname.
         if (!instagramAccount.IsReadyToLogIn)
