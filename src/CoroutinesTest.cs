@@ -7,14 +7,14 @@ using UnityEngine;
 /// of execution.
 /// </summary>
 public class CoroutinesTest : MonoBehaviour {
-    bool flag;
+    bool stopRequested;
     ExtendedCoroutine stopper;
 
     void Start() {
 
         // Only Coroutine2 is started. Coroutine1 is never run.
         stopper = new ExtendedCoroutine(Coroutine2());
-        flag = false;
+        stopRequested = false;
         // The ExtendedCoroutine wrapper is what gets passed to StartCoroutine, so Update can call
         // Stop on it.
         StartCoroutine(stopper);
@@ -66,7 +66,7 @@ public class CoroutinesTest : MonoBehaviour {
     }
 
     void Update() {
-        if (flag)
+        if (stopRequested)
             stopper.Stop();
     }
 }
