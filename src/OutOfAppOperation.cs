@@ -28,7 +28,7 @@ public class OutOfAppOperation : MonoBehaviour
     {
     }
 
-    private void OnLevelWasLoaded(int l)
+    private void OnLevelWasLoaded(int level)
     {
         // Only the first load after DoStart counts. The reload back to LastScene is ignored.
         if (!started) return;
@@ -51,11 +51,11 @@ public class OutOfAppOperation : MonoBehaviour
     public static void Execute(IAsyncOperation operation, Action<IAsyncOperation> callback)
     {
         GameObject go = new GameObject("OutOfAppOperation", typeof(OutOfAppOperation));
-        OutOfAppOperation oaop = go.GetComponent<OutOfAppOperation>();
+        OutOfAppOperation outOfAppOperation = go.GetComponent<OutOfAppOperation>();
 
-        oaop.innerOperation = operation;
-        oaop.callback = callback;
+        outOfAppOperation.innerOperation = operation;
+        outOfAppOperation.callback = callback;
 
-        oaop.DoStart();
+        outOfAppOperation.DoStart();
     }
 }
