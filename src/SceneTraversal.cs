@@ -87,7 +87,7 @@ public class SceneTraversal : UnitySingleton<SceneTraversal>
 
 	public void MoveToLoginScene()
 	{
-		LoadScene(Scenes.LoggingScene);
+		LoadScene(Scenes.LogInScene);
 	}
 
 	public void MoveToSaloonScene()

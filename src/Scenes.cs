@@ -4,7 +4,7 @@
 /// </summary>
 public static class Scenes
 {
-	public static readonly string LoggingScene = "LogIn";
+	public static readonly string LogInScene = "LogIn";
 	public static readonly string SignUpScene = "SignUp";
 	public static readonly string SaloonScene = "Saloon";
 	public static readonly string BattleScene = "BattleScene";
