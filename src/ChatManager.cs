@@ -76,7 +76,7 @@ public class ChatManager : MonoBehaviour
     public void DisplayRoom(IRoom room)
     {
         // Does nothing when the room has no button.
-        var displayingButton = activateButtons.Where(butt => butt.room == room).FirstOrDefault();
+        var displayingButton = activateButtons.Where(button => button.room == room).FirstOrDefault();
         if (displayingButton != null)
             displayingButton.Toggle();
     }

@@ -53,11 +53,11 @@ public class ShareNoAccountDialog : MonoBehaviour {
 	
 	private void HideOriginalContent(){
 		for (int i = 0; i < _content.childCount; i++) {
-			Transform c = _content.GetChild(i);
+			Transform child = _content.GetChild(i);
 			// Children named "Keep…" stay visible. This includes KeepLogInDialogMount, where the
 			// log-in dialog is parented.
-			if(!c.name.StartsWith("Keep", StringComparison.Ordinal)){
-				c.gameObject.SetActive(false);
+			if(!child.name.StartsWith("Keep", StringComparison.Ordinal)){
+				child.gameObject.SetActive(false);
 			}
 			
 		}
