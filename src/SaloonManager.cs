@@ -515,21 +515,21 @@ public class SaloonManager : Photon.MonoBehaviour
 	/// </summary>
 	GameObject ShowDialog(string resourceName)
 	{
-		GameObject loadingDialog = (GameObject)Resources.Load(resourceName);
+		GameObject dialogPrefab = (GameObject)Resources.Load(resourceName);
 		
-		GameObject dialog = (GameObject)Instantiate(loadingDialog);
+		GameObject dialog = (GameObject)Instantiate(dialogPrefab);
 		dialog.transform.parent = playerStatsGUI.PanelRoot.transform.parent;
-		dialog.transform.localPosition = loadingDialog.transform.localPosition;
-		dialog.transform.localRotation = loadingDialog.transform.localRotation;
-		dialog.transform.localScale = loadingDialog.transform.localScale;
+		dialog.transform.localPosition = dialogPrefab.transform.localPosition;
+		dialog.transform.localRotation = dialogPrefab.transform.localRotation;
+		dialog.transform.localScale = dialogPrefab.transform.localScale;
 
 		return dialog;
 	}
 	
-	void HideDialog(GameObject gameObject)
+	void HideDialog(GameObject dialog)
 	{
 		// Destroyed immediately so the dialog is gone within the same frame.
-		DestroyImmediate(gameObject);
+		DestroyImmediate(dialog);
 	}
 
 	IEnumerator ShareSocialEvents()
