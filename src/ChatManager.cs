@@ -40,21 +40,21 @@ public class ChatManager : MonoBehaviour
 	void CreateRoomWindow(IRoom room)
 	{
 		// instantiate window
-		var wind = (RoomWindow)Instantiate(roomWindowPrefab);
+		var window = (RoomWindow)Instantiate(roomWindowPrefab);
 		// instantiate button
 		var activateButton = (UIToggledObjects)Instantiate(changeRoomPrefab);
         var activateCmp = activateButton.GetComponent<RoomActivateButton>();
         activateButtons.Add(activateCmp);
 		// add toggle link to the window
-		activateButton.activate[0] = wind.gameObject;
+		activateButton.activate[0] = window.gameObject;
 		// update window position and scale
-		wind.transform.parent = transform;
+		window.transform.parent = transform;
 		// Setting parent keeps the world transform, so the prefab's local position and scale are
 		// copied back.
-		wind.transform.localPosition = roomWindowPrefab.transform.localPosition;
-		wind.transform.localScale = roomWindowPrefab.transform.localScale;
+		window.transform.localPosition = roomWindowPrefab.transform.localPosition;
+		window.transform.localScale = roomWindowPrefab.transform.localScale;
 		// connect to the room
-        wind.ConnectedRoom = room;
+        window.ConnectedRoom = room;
         activateCmp.room = room;
 		// update button position and scale
 		activateButton.transform.parent = buttonsAnchor;
@@ -65,8 +65,8 @@ public class ChatManager : MonoBehaviour
 		var pos = new Vector3(-122,nextButtonY,0);
 		nextButtonY +=60;
 		activateButton.transform.localPosition = pos;
-        wind.Invoke(wind.GetOldMessages,0);
-        room.OnMessageReceived += wind.PutMessage;
+        window.Invoke(window.GetOldMessages,0);
+        room.OnMessageReceived += window.PutMessage;
 		// pass room name to the button
 		activateButton.GetComponentInChildren<UILabel>().text = room.ToString();
 	}
