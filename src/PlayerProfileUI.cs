@@ -144,11 +144,11 @@ public class PlayerProfileUI : Photon.MonoBehaviour
     {
         if (newCoins > 0)
         {
-            int val = allCoins - newCoins;
+            int oldCoins = allCoins - newCoins;
             for (int i = 0; i < 10; ++i)
             {
                 NGUITools.PlaySound(DropCoinsSound);
-                label.text = Utils.GetThousandString(val + i * newCoins / 10);
+                label.text = Utils.GetThousandString(oldCoins + i * newCoins / 10);
                 yield return new WaitForSeconds(0.2f);
             }
         }
