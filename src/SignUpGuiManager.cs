@@ -48,30 +48,30 @@ public class SignUpGuiManager : MonoBehaviour
 
 	private string validateInput()
 	{
-		string value	= this.Email.value.Trim();
-		string value2	= this.Password.value.Trim();
+		string email	= this.Email.value.Trim();
+		string password	= this.Password.value.Trim();
 		// Placeholder text counts as empty.
-		if (string.IsNullOrEmpty(value) || value.Contains("insert email here"))
+		if (string.IsNullOrEmpty(email) || email.Contains("insert email here"))
 		{
 			return "MISSING EMAIL";
 		}
-		if (!EmailValidator.IsValidEmail(value))
+		if (!EmailValidator.IsValidEmail(email))
 		{
 			return "INVALID EMAIL";
 		}
-		if (string.IsNullOrEmpty(value2) || value2.Contains("insert password"))
+		if (string.IsNullOrEmpty(password) || password.Contains("insert password"))
 		{
 			return "MISSING PASSWORD";
 		}
 		// At least 6 characters after trimming, so " abc12 " fails at 5.
-		if (value2.Length < 6)
+		if (password.Length < 6)
 		{
 			return "PASSWORD TOO SHORT";
 		}
 
         // A null return only means "no error yet"; the move to the gender page happens in the
         // email lookup's callback.
-        SearchForEmail(value);
+        SearchForEmail(email);
 
 		return null;
 	}
@@ -131,7 +131,7 @@ public class SignUpGuiManager : MonoBehaviour
 	private void signUpOperation_OnDone(IAsyncOperation signUpRequest)
 	{
 		string signUpResult = string.Empty;
-		bool failReason = false;
+		bool failed = false;
 		switch (signUpRequest.OperationState)
 		{
             case OperationState.Success:
@@ -140,14 +140,14 @@ public class SignUpGuiManager : MonoBehaviour
 			break;
             case OperationState.Fail:
 			signUpResult = "Fail";
-			failReason = true;
+			failed = true;
 			break;
 		}
 		// Stops a pending Retry caption so it cannot overwrite this result. StopCoroutine by name
 		// only stops coroutines started by name, hence the string form.
 		base.StopCoroutine("OnRetryCaption");
 		this.submitBtn2.GetComponentInChildren<UILabel>().text = signUpResult;
-		if (failReason)
+		if (failed)
 		{
 			base.StartCoroutine("OnRetryCaption");
 		}
@@ -179,13 +179,13 @@ public class SignUpGuiManager : MonoBehaviour
 		this.confirmSignUpInfoBtn.SetActive(false);
 		this.submitBtn2.SetActive(false);
 		this.errorMessage.SetActive(true);
-		UILabel componentInChildren = this.errorMessage.GetComponentInChildren<UILabel>();
+		UILabel label = this.errorMessage.GetComponentInChildren<UILabel>();
 		// The label size is saved and restored so new text cannot resize it.
-		int width = componentInChildren.width;
-		int height = componentInChildren.height;
-		componentInChildren.text = caption;
-		componentInChildren.width = width;
-		componentInChildren.height = height;
+		int width = label.width;
+		int height = label.height;
+		label.text = caption;
+		label.width = width;
+		label.height = height;
 		base.StartCoroutine(this.deactivateErrorMsg());
 	}
 
@@ -197,11 +197,11 @@ public class SignUpGuiManager : MonoBehaviour
 	public void OnSubmitSignUpInfo()
 	{
 		NGUtils.SetEnabledForAllWidgets(this.signupPage.transform, false);
-		string text = this.validateInput();
+		string error = this.validateInput();
 		this.confirmSignUpInfoBtn.SetActive(false);
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(error))
 		{
-		    this.showErrorMesg(text);
+		    this.showErrorMesg(error);
             NGUtils.SetEnabledForAllWidgets(this.signupPage.transform, true);
 		}
 	}
