@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The battle (J8): alice challenges bob in the Saloon, then shoots him down, or bob throws
+	/// <summary>The battle: alice challenges bob in the Saloon, then shoots him down, or bob throws
 	/// his power-up and flees; both return to the Saloon and the server holds the outcome.</summary>
 	public class BattleTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The Saloon's friends panel (J14): search, the found player's preview, invite by e-mail.</summary>
+	/// <summary>The Saloon's friends panel: search, the found player's preview, invite by e-mail.</summary>
 	public class FriendsTests
 	{
 		/// <summary>alice in the Saloon (bob has an account), on the friends panel's more screen, then play.</summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Notifications (J13): the Saloon's panel shows the server's notifications and acts on a click.</summary>
+	/// <summary>Notifications: the Saloon's panel shows the server's notifications and acts on a click.</summary>
 	public class NotificationsTests
 	{
 		[Fact]

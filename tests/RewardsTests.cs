@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Rewards (J12): entering the Saloon, RewardsGiver pays the server's pending rewards.</summary>
+	/// <summary>Rewards: entering the Saloon, RewardsGiver pays the server's pending rewards.</summary>
 	public class RewardsTests
 	{
 		[Fact]

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The Saloon: log-in into it and logout (J2), two players' characters and profiles (J5),
-	/// public chat (J6) and the challenge (J7), each player a host process.</summary>
+	/// <summary>The Saloon: log-in into it and logout, two players' characters and profiles,
+	/// public chat and the challenge, each player a host process.</summary>
 	public class SaloonTests
 	{
 		static string Label(string name) { return "NameLabel: " + name + "\\nLvl.1"; }

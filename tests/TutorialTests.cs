@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The tutorial (J9): a new player lands in it, goes through the five stages and reaches the
+	/// <summary>The tutorial: a new player lands in it, goes through the five stages and reaches the
 	/// Saloon for good; from the Saloon's tutorial button, Back returns to the Saloon.</summary>
 	public class TutorialTests
 	{
