@@ -31,7 +31,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 
-        // Used by the Transform stand-in (eulerAngles / Rotate).
+        // Used by the Transform stand-in (eulerAngles).
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
         /// <summary>The angles that Euler would take to give this rotation, each in 0..360.</summary>
