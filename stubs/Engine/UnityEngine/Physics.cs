@@ -218,8 +218,6 @@ namespace UnityEngine
 				other.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = own, relativeVelocity = velocity }, SendMessageOptions.DontRequireReceiver);
 			}
 		}
-
-		static Physics() { }
 	}
 
 	public class Camera : Behaviour
