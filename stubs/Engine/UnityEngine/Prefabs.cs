@@ -82,7 +82,7 @@ namespace UnityEngine
 					var components = entry.Value["components"] as JObject;
 					if (components != null)
 						foreach (var property in components.Properties())
-							Apply(FindType(entry.Key, property.Name), (JObject)property.Value, result);
+							Apply(ComponentNamed(entry.Key, property.Name), (JObject)property.Value, result);
 				}
 				return result;
 			}
@@ -93,7 +93,7 @@ namespace UnityEngine
 			}
 		}
 
-		static Component FindType(GameObject go, string typeName)
+		static Component ComponentNamed(GameObject go, string typeName)
 		{
 			return go.components.First(c => c.GetType().Name == typeName || c.GetType().FullName == typeName);
 		}
