@@ -116,7 +116,7 @@ namespace Host
 			Frames(1);
 		}
 
-		/// <summary>The scene, every visible text (labels, inputs, text meshes), slider and toggle values and the log's tail.</summary>
+		/// <summary>The scene, every visible text (labels, inputs, text meshes), slider and toggle values, the IMGUI controls drawn last frame and the log's tail.</summary>
 		void Show()
 		{
 			Console.WriteLine("scene: " + UnityEngine.Application.loadedLevelName);
