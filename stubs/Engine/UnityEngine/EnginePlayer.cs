@@ -179,7 +179,7 @@ namespace UnityEngine
 					Wake(component);
 		}
 
-		internal static HashSet<Component> ActiveBehaviours(GameObject g)
+		internal static HashSet<Component> ActiveComponents(GameObject g)
 		{
 			return new HashSet<Component>(g.Descendants(false).SelectMany(d => d.components));
 		}

@@ -54,7 +54,7 @@ namespace UnityEngine
 		{
 			if (activeSelfValue == value)
 				return;
-			var before = EnginePlayer.ActiveBehaviours(this);
+			var before = EnginePlayer.ActiveComponents(this);
 			activeSelfValue = value;
 			EnginePlayer.ActivationChanged(this, before);
 		}

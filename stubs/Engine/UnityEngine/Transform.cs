@@ -26,7 +26,7 @@ namespace UnityEngine
 		{
 			var worldPosition = position;
 			var worldRotation = rotation;
-			var before = EnginePlayer.ActiveBehaviours(gameObject);
+			var before = EnginePlayer.ActiveComponents(gameObject);
 			if (parentValue != null)
 				parentValue.children.Remove(this);
 			parentValue = newParent;
